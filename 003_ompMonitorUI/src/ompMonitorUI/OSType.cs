@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 using Microsoft.Win32;
 using weltarel.Michigan.Jlc.WCF;
-using weltarel.Michigan.Jlc.Log;
 
 namespace ompMonitorUI {
     /// <summary>

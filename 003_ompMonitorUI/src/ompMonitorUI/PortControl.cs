@@ -136,6 +136,7 @@ namespace ompMonitorUI {
                 //受信・アボートイベントハンドラ設定
                 m_PipeServer.eventRecvCommand += new RecvEventHandler(OnRecvMonitor);
                 m_PipeServer.eventAbortCommand += new AbortEventHandler(OnAbortMonitor);
+                m_PipeServer.eventThreadLog += new ThreadLogEventHandler(OnLogEvent);
 
                 m_sSessionID = String.Empty;
 

@@ -363,11 +363,11 @@ namespace ompMonitorUI
                 string strWork = System.Windows.Forms.Application.ExecutablePath;
 
                 int mark = 0;
-                int num = strWork.IndexOf("\\", 0);
+                int num = strWork.IndexOf(Path.DirectorySeparatorChar, 0);
                 while (num > -1)
                 {
                     mark = num;
-                    num = strWork.IndexOf("\\", num + 1);
+                    num = strWork.IndexOf(Path.DirectorySeparatorChar, num + 1);
                 }
                 if (mark > 0)
                 {

@@ -77,7 +77,7 @@ namespace weltarel.Michigan.Jlc.Pipe
 
 				// Local users may open the pipe for reading and writing; network logons are denied.
 				RawSecurityDescriptor	PipeSecurityDescriptor	= new RawSecurityDescriptor(
-					"D:(D;;GA;;;NU)(A;;GA;;;SY)(A;;GA;;;BA)(A;;GA;;;OW)(A;;0x12019b;;;WD)");
+					"D:(D;;GA;;;NU)(A;;GA;;;SY)(A;;GA;;;BA)(A;;GA;;;S-1-3-4)(A;;0x12019b;;;WD)");
 				byte[]					SecurityDescriptor_Bin	= new byte[PipeSecurityDescriptor.BinaryLength];
 				PipeSecurityDescriptor.GetBinaryForm(SecurityDescriptor_Bin, 0);
 

@@ -3,7 +3,6 @@ using System.Security.Principal;
 using System.Security.AccessControl;
 using System.Diagnostics;
 
-using weltarel.Michigan.Jlc.Common;
 
 namespace weltarel.Michigan.Jlc.Pipe 
 {
