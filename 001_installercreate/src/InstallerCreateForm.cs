@@ -152,7 +152,7 @@ namespace installercreate
                 CompilerResults results3 = CreateDriverListDll(installPath);
 
 
-                if (results1.Errors.Count == 0 && results2.Errors.Count == 0 && results3.Errors.Count == 0)
+                if (!results1.Errors.HasErrors && !results2.Errors.HasErrors && !results3.Errors.HasErrors)
                 {
                     //成功時
                     MakeInstallerDir(installPath);
@@ -669,7 +669,7 @@ namespace installercreate
             StringBuilder scriptInvokeCs = new StringBuilder();
             CSharpCodeProvider CSCP = new CSharpCodeProvider();
             CompilerParameters CP = new CompilerParameters(
-                new string[] { "System.dll", "System.Security.dll", "mscorlib.dll", "system.windows.forms.dll" ,"system.xml.dll"});
+                new string[] { "System.dll", "System.Security.dll", "mscorlib.dll", "System.Windows.Forms.dll" ,"System.Xml.dll"});
             CP.OutputAssembly = thisDirectory + @"\invoke.exe";
             CP.GenerateExecutable = true;
 
@@ -913,7 +913,7 @@ namespace installercreate
             script.Append(GetMessage("Message_Processing"));
             script.Append(@"      System.Diagnostics.Process p = new System.Diagnostics.Process();");
             script.Append(@"      int nExitCode = 0;");
-            script.Append(@"      p.StartInfo.FileName = ""\""""  + args[0] + ""\"""" ;");
+            script.Append(@"      p.StartInfo.FileName = args[0];");
             script.Append(@"      if(args.Length >= 2){");
             script.Append(@"        p.StartInfo.Arguments = args[1];");
             script.Append(@"      } ");

@@ -1,0 +1,36 @@
+using System;
+using System.Windows.Forms;
+using LK114_Utility;
+using installerform.Properties;
+
+namespace installerform
+{
+    static class Program
+    {
+        /// <summary>
+        /// invoke.exe から起動される: インストール先フォルダ(InstForm)、ユーザー名、パスワード、ドメイン
+        /// </summary>
+        [STAThread]
+        static void Main(string[] args)
+        {
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+
+            // インストーラ作成ツールが保存した設定(本体と同じフォルダ)
+            InstFormSetting setting = LK114Utility.LoadInstFormSetting(Application.StartupPath);
+            if (setting.UserInstallOperation == InstFormSetting.eUserInstallOperation.Auto)
+            {
+                Application.Run(new ProgressForm(args, setting.PrinterKeyword));
+            }
+            else if (args.Length == 4)
+            {
+                Application.Run(new DriverForm(args[0]));
+            }
+            else
+            {
+                MessageBox.Show(Resources.Err_Message_DirectExecute, "LK-114_InstallTool"
+                    , MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
+            }
+        }
+    }
+}
