@@ -24,7 +24,12 @@ namespace installerform
             }
             else if (args.Length == 4)
             {
-                Application.Run(new DriverForm(args[0]));
+                DriverForm driverForm = new DriverForm(args[0]);
+                // ドライバが 1 つのときは作成時にインストールを済ませて閉じている
+                if (!driverForm.IsDisposed)
+                {
+                    Application.Run(driverForm);
+                }
             }
             else
             {

@@ -1,6 +1,7 @@
 // Stand-in for the outside installers that InstForm.exe runs: the LK-114_ManagerPort Setup.exe,
 // each driver's installer and umpMonSetCL.exe. Nothing is installed: each run records its path
-// and arguments in $TMPDIR/LK114_installer.log and exits 0. Started from LK-114_ManagerPort\32bit
+// and arguments in $TMPDIR/LK114_installer.log and exits 0, after LK114_INSTALLER_SECONDS seconds
+// (none when unset), the time an installer is at work. As Setup.exe in LK-114_ManagerPort\32bit
 // or \64bit, it acts as the ManagerPort setup: it registers that folder as the install folder
 // (HKLM\SOFTWARE\SYVOZA JALNEVO\LK-114_ManagerPort, InstallDir) and leaves umpMonSetCL.exe there.
 using System;
@@ -20,7 +21,13 @@ static class Program
         File.AppendAllText(Path.Combine(Path.GetTempPath(), "LK114_installer.log"),
             string.Format("{0:yyyy/MM/dd HH:mm:ss} {1} {2}\n", DateTime.Now, exe, string.Join(" ", args)));
 
-        if (Path.GetFileName(Path.GetDirectoryName(folder)) == "LK-114_ManagerPort")
+        int seconds;
+        if (int.TryParse(Environment.GetEnvironmentVariable("LK114_INSTALLER_SECONDS"), out seconds))
+        {
+            System.Threading.Thread.Sleep(seconds * 1000);
+        }
+        if (string.Equals(Path.GetFileName(exe), "Setup.exe", StringComparison.OrdinalIgnoreCase)
+            && Path.GetFileName(Path.GetDirectoryName(folder)) == "LK-114_ManagerPort")
         {
             File.Copy(exe, Path.Combine(folder, "umpMonSetCL.exe"), true);
             Registry.SetValue(REGISTRYKEY, "InstallDir", folder);
