@@ -72,24 +72,34 @@ namespace LK114.Tests
             }
             using (Process p = Process.Start(psi))
             {
-                // 複合機への接続確認とジョブの接続が来れば、パイプへ書いてよい
-                mfp.AcceptTcpClient().Close();
-                TcpClient job = mfp.AcceptTcpClient();
-                Thread.Sleep(300);
-
-                MemoryStream ms = new MemoryStream();
-                ms.Write(data, 0, data.Length);
-                ms.Write(BreakKey, 0, BreakKey.Length);
-                byte[] endData = Encoding.Unicode.GetBytes(end);
-                ms.Write(endData, 0, endData.Length);
-                using (Socket s = new Socket(AddressFamily.Unix, SocketType.Stream, ProtocolType.Unspecified))
+                try
                 {
-                    s.Connect(new UnixEndPoint(Path.Combine(Path.GetTempPath(), pipe)));
-                    s.Send(ms.ToArray());
-                    Assert.True(p.WaitForExit(30000), "ompMonitorUI.exe did not end");
+                    // 複合機への接続確認とジョブの接続が来れば、パイプへ書いてよい
+                    ServiceCtrlTests.Accept(mfp).Close();
+                    TcpClient job = ServiceCtrlTests.Accept(mfp);
+                    Thread.Sleep(300);
+
+                    MemoryStream ms = new MemoryStream();
+                    ms.Write(data, 0, data.Length);
+                    ms.Write(BreakKey, 0, BreakKey.Length);
+                    byte[] endData = Encoding.Unicode.GetBytes(end);
+                    ms.Write(endData, 0, endData.Length);
+                    using (Socket s = new Socket(AddressFamily.Unix, SocketType.Stream, ProtocolType.Unspecified))
+                    {
+                        s.Connect(new UnixEndPoint(Path.Combine(Path.GetTempPath(), pipe)));
+                        s.Send(ms.ToArray());
+                        Assert.True(p.WaitForExit(30000), "ompMonitorUI.exe did not end");
+                    }
+                    Assert.Equal(0, p.ExitCode);
+                    ReceivedByMFP = ReadToEnd(job);
                 }
-                Assert.Equal(0, p.ExitCode);
-                ReceivedByMFP = ReadToEnd(job);
+                finally
+                {
+                    if (!p.HasExited)
+                    {
+                        p.Kill();
+                    }
+                }
             }
         }
 

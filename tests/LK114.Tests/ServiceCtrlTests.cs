@@ -37,12 +37,23 @@ namespace LK114.Tests
             return ((IPEndPoint)l.LocalEndpoint).Port;
         }
 
+        /// <summary>接続を待つ(来なければテストを止めずに失敗させる)</summary>
+        internal static TcpClient Accept(TcpListener l)
+        {
+            for (int i = 0; i < 300 && !l.Pending(); i++)
+            {
+                Thread.Sleep(100);
+            }
+            Assert.True(l.Pending(), "nothing connected to the listener");
+            return l.AcceptTcpClient();
+        }
+
         /// <summary>データの来た接続を閉じられるまで読む(PortInitialize の接続確認は読み飛ばす)</summary>
         internal static byte[] ReadAll(TcpListener l)
         {
             while (true)
             {
-                using (TcpClient c = l.AcceptTcpClient())
+                using (TcpClient c = Accept(l))
                 using (MemoryStream ms = new MemoryStream())
                 {
                     c.ReceiveTimeout = 10000;
@@ -176,7 +187,7 @@ namespace LK114.Tests
                 Assert.Null(ctrl.GetLastResult());
 
                 OpmSpoolResultNotifierInfo info;
-                using (TcpClient c = host.AcceptTcpClient())
+                using (TcpClient c = Accept(host))
                 {
                     info = (OpmSpoolResultNotifierInfo)new BinaryFormatter().Deserialize(c.GetStream());
                 }
