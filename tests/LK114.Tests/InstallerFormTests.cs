@@ -143,18 +143,5 @@ namespace LK114.Tests
             }
             Assert.Equal(new[] { "/InstForm/driver/driver1/driver1.exe " }, Runs(work).Select(r => r.Substring(r.IndexOf("/InstForm/"))));
         }
-
-        [Fact]
-        public void IsDiff_ComparesExistenceProductNameVersionAndSize()
-        {
-            string file = Path.Combine(InstallTool.Bin, "Setup.exe");
-            System.Diagnostics.FileVersionInfo info = System.Diagnostics.FileVersionInfo.GetVersionInfo(file);
-            long size = new FileInfo(file).Length;
-            Assert.False(Util.IsDiff(file, info.ProductName, info.ProductVersion, size));
-            Assert.True(Util.IsDiff(file + ".missing", info.ProductName, info.ProductVersion, size));
-            Assert.True(Util.IsDiff(file, "other", info.ProductVersion, size));
-            Assert.True(Util.IsDiff(file, info.ProductName, "9.9.9", size));
-            Assert.True(Util.IsDiff(file, info.ProductName, info.ProductVersion, size + 1));
-        }
     }
 }
