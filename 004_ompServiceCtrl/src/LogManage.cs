@@ -39,17 +39,20 @@ namespace Draviria.UMP.OMP.Util
                     Directory.CreateDirectory(sFolder);
                     string sPrefix = IsOwn ? "ompServiceCtrl" : AppDomain.CurrentDomain.FriendlyName;
                     DateTime tNow = DateTime.Now;
+                    string sPath = Path.Combine(sFolder, string.Format("{0}_{1:yyyyMMdd}.log", sPrefix, tNow));
 
-                    // 保存日数を過ぎたファイルを削除
-                    foreach (string sFile in Directory.GetFiles(sFolder, sPrefix + "_*.log"))
+                    // その日の最初の書き込みで、保存日数を過ぎたファイルを削除
+                    if (!File.Exists(sPath))
                     {
-                        if (File.GetLastWriteTime(sFile) < tNow.AddDays(-DeleteLogFileDay))
+                        foreach (string sFile in Directory.GetFiles(sFolder, sPrefix + "_*.log"))
                         {
-                            File.Delete(sFile);
+                            if (File.GetLastWriteTime(sFile) < tNow.AddDays(-DeleteLogFileDay))
+                            {
+                                File.Delete(sFile);
+                            }
                         }
                     }
 
-                    string sPath = Path.Combine(sFolder, string.Format("{0}_{1:yyyyMMdd}.log", sPrefix, tNow));
                     string sLine = string.Format("{0:yyyy/MM/dd HH:mm:ss.fff},Info,{1},{2}\r\n", tNow, nCode, sMessage);
                     File.AppendAllText(sPath, sLine, Encoding.UTF8);
                 }

@@ -55,8 +55,8 @@ namespace LK114.Tests
             return dir;
         }
 
-        /// <summary>ompMonitorUI.exe を起動し、ジョブ(データ、ブレークキー、終了データ)をパイプへ書いて終了を待つ</summary>
-        internal static void RunJob(string dir, TcpListener mfp, byte[] data, string end, string registryLanguage)
+        /// <summary>ompMonitorUI.exe を起動し、ジョブ(データ、ブレークキー、終了データ)をパイプへ書いて終了を待つ。複合機が受け取ったバイトを返す</summary>
+        internal static byte[] RunJob(string dir, TcpListener mfp, byte[] data, string end, string registryLanguage)
         {
             string pipe = "ompjob-" + Guid.NewGuid().ToString("N").Substring(0, 8);
             ProcessStartInfo psi = new ProcessStartInfo("mono", "ompMonitorUI.exe " + pipe + " ready-" + pipe + " cancel-" + pipe + " 7");
@@ -91,7 +91,7 @@ namespace LK114.Tests
                         Assert.True(p.WaitForExit(30000), "ompMonitorUI.exe did not end");
                     }
                     Assert.Equal(0, p.ExitCode);
-                    ReceivedByMFP = ReadToEnd(job);
+                    return ReadToEnd(job);
                 }
                 finally
                 {
@@ -102,8 +102,6 @@ namespace LK114.Tests
                 }
             }
         }
-
-        internal static byte[] ReceivedByMFP;
 
         static byte[] ReadToEnd(TcpClient c)
         {
@@ -130,9 +128,9 @@ namespace LK114.Tests
             {
                 string dir = Install("Error", ServiceCtrlTests.PortOf(mfp), ServiceCtrlTests.ClosedPort());
                 byte[] data = Encoding.ASCII.GetBytes("%!PS-Adobe-3.0\nshowpage\n");
-                RunJob(dir, mfp, data, EndOfDocument("report"), null);
+                byte[] received = RunJob(dir, mfp, data, EndOfDocument("report"), null);
 
-                Assert.Equal(data, ReceivedByMFP);
+                Assert.Equal(data, received);
                 // 通知設定 Error: 情報は表示しないが、受け取った結果は PrevMessage.txt に残る
                 Assert.Equal("The document was printed on the primary MFP." + Environment.MachineName + "-7",
                     File.ReadAllText(Path.Combine(dir, "DeviceInfo", "PrevMessage.txt")));
@@ -155,9 +153,9 @@ namespace LK114.Tests
             {
                 string dir = Install("Error", ServiceCtrlTests.ClosedPort(), ServiceCtrlTests.PortOf(mfp));
                 byte[] data = Encoding.ASCII.GetBytes("secondary job");
-                RunJob(dir, mfp, data, EndOfDocument("文書"), "ja");
+                byte[] received = RunJob(dir, mfp, data, EndOfDocument("文書"), "ja");
 
-                Assert.Equal(data, ReceivedByMFP);
+                Assert.Equal(data, received);
                 Assert.Equal("2台目の複合機で印刷しました。" + Environment.MachineName + "-7",
                     File.ReadAllText(Path.Combine(dir, "DeviceInfo", "PrevMessage.txt")));
             }
@@ -175,9 +173,9 @@ namespace LK114.Tests
             {
                 string dir = Install("Error", ServiceCtrlTests.PortOf(mfp), ServiceCtrlTests.ClosedPort());
                 byte[] data = Encoding.ASCII.GetBytes("cancelled job");
-                RunJob(dir, mfp, data, Encoding.Unicode.GetString(Encoding.ASCII.GetBytes("CANCEL\t\0")), null);
+                byte[] received = RunJob(dir, mfp, data, Encoding.Unicode.GetString(Encoding.ASCII.GetBytes("CANCEL\t\0")), null);
 
-                Assert.Equal(data, ReceivedByMFP);
+                Assert.Equal(data, received);
                 // 中止には印刷完了のメッセージがない
                 Assert.False(File.Exists(Path.Combine(dir, "DeviceInfo", "PrevMessage.txt")));
             }
