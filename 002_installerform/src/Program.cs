@@ -16,19 +16,22 @@ namespace installerform
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
 
-            // インストーラ作成ツールが保存した設定(本体と同じフォルダ)
-            InstFormSetting setting = LK114Utility.LoadInstFormSetting(Application.StartupPath);
-            if (setting.UserInstallOperation == InstFormSetting.eUserInstallOperation.Auto)
+            if (args.Length == 4)
             {
-                Application.Run(new ProgressForm(args, setting.PrinterKeyword));
-            }
-            else if (args.Length == 4)
-            {
-                DriverForm driverForm = new DriverForm(args[0]);
-                // ドライバが 1 つのときは作成時にインストールを済ませて閉じている
-                if (!driverForm.IsDisposed)
+                // インストーラ作成ツールが保存した設定(本体と同じフォルダ)
+                InstFormSetting setting = LK114Utility.LoadInstFormSetting(Application.StartupPath);
+                if (setting.UserInstallOperation == InstFormSetting.eUserInstallOperation.Auto)
                 {
-                    Application.Run(driverForm);
+                    Application.Run(new ProgressForm(args, setting.PrinterKeyword));
+                }
+                else
+                {
+                    DriverForm driverForm = new DriverForm(args[0]);
+                    // ドライバが 1 つのときは作成時にインストールを済ませて閉じている
+                    if (!driverForm.IsDisposed)
+                    {
+                        Application.Run(driverForm);
+                    }
                 }
             }
             else

@@ -1,6 +1,6 @@
 // Stand-in for the outside installers that InstForm.exe runs: the LK-114_ManagerPort Setup.exe,
 // each driver's installer and umpMonSetCL.exe. Nothing is installed: each run records its path
-// and arguments in $TMPDIR/LK114_installer.log and exits 0, after LK114_INSTALLER_SECONDS seconds
+// and arguments (each in brackets) in $TMPDIR/LK114_installer.log and exits 0, after LK114_INSTALLER_SECONDS seconds
 // (none when unset), the time an installer is at work. As Setup.exe in LK-114_ManagerPort\32bit
 // or \64bit, it acts as the ManagerPort setup: it registers that folder as the install folder
 // (HKLM\SOFTWARE\SYVOZA JALNEVO\LK-114_ManagerPort, InstallDir) and leaves umpMonSetCL.exe there.
@@ -19,7 +19,7 @@ static class Program
         string exe = Assembly.GetEntryAssembly().Location.Replace('\\', Path.DirectorySeparatorChar);
         string folder = Path.GetDirectoryName(exe);
         File.AppendAllText(Path.Combine(Path.GetTempPath(), "LK114_installer.log"),
-            string.Format("{0:yyyy/MM/dd HH:mm:ss} {1} {2}\n", DateTime.Now, exe, string.Join(" ", args)));
+            string.Format("{0:yyyy/MM/dd HH:mm:ss} {1} {2}\n", DateTime.Now, exe, string.Join(" ", Array.ConvertAll(args, a => "[" + a + "]"))));
 
         int seconds;
         if (int.TryParse(Environment.GetEnvironmentVariable("LK114_INSTALLER_SECONDS"), out seconds))

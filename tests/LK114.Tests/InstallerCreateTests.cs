@@ -64,8 +64,8 @@ namespace LK114.Tests
             Get<Button>(form, "buttonDriverAdd").PerformClick();
         }
 
-        /// <summary>ユーザー指定なし、1台目 127.0.0.1:9100 でインストールフォルダを作る</summary>
-        public static string Create(string work, bool auto, string keyword, int drivers)
+        /// <summary>ユーザー指定なし、1台目 127.0.0.1:port でインストールフォルダを作る</summary>
+        public static string Create(string work, bool auto, string keyword, int drivers, int port = 9100)
         {
             UI.Run(() =>
             {
@@ -77,7 +77,7 @@ namespace LK114.Tests
                     Get<CheckBox>(form, "checkPrinterKeyword").Checked = keyword != null;
                     Get<TextBox>(form, "textPrinterKeyword").Text = keyword ?? string.Empty;
                     Get<TextBox>(form, "textPrimaryIP").Text = "127.0.0.1";
-                    Get<TextBox>(form, "textPrimaryPortNo").Text = "9100";
+                    Get<TextBox>(form, "textPrimaryPortNo").Text = port.ToString();
                     Get<RadioButton>(form, "radioError").Checked = true;
                     for (int i = 1; i <= drivers; i++)
                     {

@@ -51,10 +51,10 @@ namespace LK114.Tests
             string root = Path.GetFileName(Path.GetDirectoryName(instForm));
             Assert.Equal(new[]
             {
-                "/" + root + "/InstForm/LK-114_ManagerPort/" + bits + "/Setup.exe /s /v/qn",
+                "/" + root + "/InstForm/LK-114_ManagerPort/" + bits + "/Setup.exe [/s] [/v/qn]",
                 "/" + root + "/InstForm/driver/driver1/driver1.exe ",
                 "/" + root + "/InstForm/driver/driver2/driver2.exe ",
-                "/" + root + "/InstForm/LK-114_ManagerPort/" + bits + "/umpMonSetCL.exe portchange Office A",
+                "/" + root + "/InstForm/LK-114_ManagerPort/" + bits + "/umpMonSetCL.exe [portchange] [Office A]",
             }, Runs(work));
         }
 
@@ -132,16 +132,35 @@ namespace LK114.Tests
         public void Invoke_StartsInstForm_WhichInstallsASingleDriverAtOnce()
         {
             // driverList.dll は同じ名前のアセンブリなので、違う一覧はこのプロセスでは読まず invoke.exe から動かす
+            // 配布されたインストールフォルダ: 作成ツールの InstForm はそばにない
             string work = InstallTool.Workspace(1);
-            string dir = InstallTool.Create(work, false, null, 1);
+            string dir = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "lk114-" + Guid.NewGuid().ToString("N"))).FullName, "copied");
+            Directory.Move(InstallTool.Create(work, false, null, 1), dir);
             System.Diagnostics.ProcessStartInfo psi = new System.Diagnostics.ProcessStartInfo("mono", "invoke.exe");
             psi.WorkingDirectory = dir;
             psi.UseShellExecute = false;
+            // README の起動: MONO_IOMAP と LD_LIBRARY_PATH はテストから受け継ぐ
+            psi.EnvironmentVariables["MONO_PATH"] = Path.Combine(dir, "InstForm");
             using (System.Diagnostics.Process p = System.Diagnostics.Process.Start(psi))
             {
                 Assert.True(p.WaitForExit(60000), "invoke.exe did not end");
             }
-            Assert.Equal(new[] { "/InstForm/driver/driver1/driver1.exe " }, Runs(work).Select(r => r.Substring(r.IndexOf("/InstForm/"))));
+            Assert.Equal(new[] { "/copied/InstForm/driver/driver1/driver1.exe " }, Runs(Path.GetDirectoryName(dir)));
+        }
+
+        [Fact]
+        public void StartedWithoutItsArguments_ShowsTheDirectExecuteMessage()
+        {
+            // 設定ファイル(InstFormSetting.xml)のないフォルダから引数なしで起動された
+            DialogAnswerer answerer = null;
+            UI.Run(() =>
+            {
+                using (answerer = new DialogAnswerer())
+                {
+                    typeof(ProgressForm).Assembly.EntryPoint.Invoke(null, new object[] { new string[0] });
+                }
+            });
+            Assert.Equal(new[] { "This program cannot be started directly. Start invoke.exe." }, answerer.Messages);
         }
     }
 }

@@ -37,7 +37,7 @@ namespace LK114.Tests
         }
 
         /// <summary>exe と設定一式を作業フォルダへ置き、DeviceInfo に UserSetting.xml を書く</summary>
-        internal static string Install(string notify, int port1, int port2)
+        internal static string Install(string userSetting)
         {
             string dir = Path.Combine(Path.GetTempPath(), "omp-" + Guid.NewGuid().ToString("N"));
             string bin = AppDomain.CurrentDomain.BaseDirectory;
@@ -48,11 +48,17 @@ namespace LK114.Tests
             }
             Directory.CreateDirectory(Path.Combine(dir, "ja"));
             File.Copy(Path.Combine(bin, "ja", "ompMonitorUI.resources.dll"), Path.Combine(dir, "ja", "ompMonitorUI.resources.dll"));
-            File.WriteAllText(Path.Combine(dir, "DeviceInfo", "UserSetting.xml"), string.Format(
+            File.WriteAllText(Path.Combine(dir, "DeviceInfo", "UserSetting.xml"), userSetting);
+            return dir;
+        }
+
+        /// <summary>001 の形の UserSetting.xml(2 台の複合機)</summary>
+        static string UserSetting(string notify, int port1, int port2)
+        {
+            return string.Format(
                 "<?xml version=\"1.0\" encoding=\"utf-8\"?><UserSettings><Version>1</Version><ConfigurationSetting><ConnetionInformation>" +
                 "<ConnectionMFP1>127.0.0.1</ConnectionMFP1><PortNumber1>{0}</PortNumber1><ConnectionMFP2>127.0.0.1</ConnectionMFP2><PortNumber2>{1}</PortNumber2>" +
-                "</ConnetionInformation><NotifySetting>{2}</NotifySetting></ConfigurationSetting></UserSettings>", port1, port2, notify));
-            return dir;
+                "</ConnetionInformation><NotifySetting>{2}</NotifySetting></ConfigurationSetting></UserSettings>", port1, port2, notify);
         }
 
         /// <summary>ompMonitorUI.exe を起動し、ジョブ(データ、ブレークキー、終了データ)をパイプへ書いて終了を待つ。複合機が受け取ったバイトを返す</summary>
@@ -126,7 +132,9 @@ namespace LK114.Tests
             TcpListener mfp = ServiceCtrlTests.Listen();
             try
             {
-                string dir = Install("Error", ServiceCtrlTests.PortOf(mfp), ServiceCtrlTests.ClosedPort());
+                // 001 の画面が書いたポート設定(通知 Error、1 台目はこのテストの複合機)
+                string created = InstallTool.Create(InstallTool.Workspace(1), false, null, 1, ServiceCtrlTests.PortOf(mfp));
+                string dir = Install(File.ReadAllText(Path.Combine(created, "InstForm", "LK-114_ManagerPort", "64bit", "DeviceInfo", "UserSetting.xml")));
                 byte[] data = Encoding.ASCII.GetBytes("%!PS-Adobe-3.0\nshowpage\n");
                 byte[] received = RunJob(dir, mfp, data, EndOfDocument("report"), null);
 
@@ -151,7 +159,7 @@ namespace LK114.Tests
             TcpListener mfp = ServiceCtrlTests.Listen();
             try
             {
-                string dir = Install("Error", ServiceCtrlTests.ClosedPort(), ServiceCtrlTests.PortOf(mfp));
+                string dir = Install(UserSetting("Error", ServiceCtrlTests.ClosedPort(), ServiceCtrlTests.PortOf(mfp)));
                 byte[] data = Encoding.ASCII.GetBytes("secondary job");
                 byte[] received = RunJob(dir, mfp, data, EndOfDocument("文書"), "ja");
 
@@ -171,7 +179,7 @@ namespace LK114.Tests
             TcpListener mfp = ServiceCtrlTests.Listen();
             try
             {
-                string dir = Install("Error", ServiceCtrlTests.PortOf(mfp), ServiceCtrlTests.ClosedPort());
+                string dir = Install(UserSetting("Error", ServiceCtrlTests.PortOf(mfp), ServiceCtrlTests.ClosedPort()));
                 byte[] data = Encoding.ASCII.GetBytes("cancelled job");
                 byte[] received = RunJob(dir, mfp, data, Encoding.Unicode.GetString(Encoding.ASCII.GetBytes("CANCEL\t\0")), null);
 
