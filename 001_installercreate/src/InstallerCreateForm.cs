@@ -815,7 +815,7 @@ namespace installercreate
 
 
             scriptInvokeCs.Append(@"      p.StartInfo.FileName = instFormDir + @""\InstForm.exe"";");
-            scriptInvokeCs.Append(@"      p.StartInfo.Arguments = ""\"""" + instFormDir +  ""\"""" + "" "" + ""\"""" + userName +  ""\"""" + "" "" + ""\"""" + passwordStr +  ""\"""" + "" "" + ""\"""" + domain +  ""\"""" " + ";");
+            scriptInvokeCs.Append(@"      p.StartInfo.Arguments = ""\"""" + instFormDir +  ""\"""" + "" "" + ""\"""" + userName +  ""\"""" + "" "" + ""\"""" + string.Empty +  ""\"""" + "" "" + ""\"""" + domain +  ""\"""" " + ";");
             scriptInvokeCs.Append(@"    } else if (osVersion.Major == 6) {");
             scriptInvokeCs.Append(@"      if (!System.IO.File.Exists(instFormDir + @""\auth.exe"")) {");
             scriptInvokeCs.Append(GetMessage("Err_Installer_Auth_Not_Found"));
@@ -838,7 +838,7 @@ namespace installercreate
             scriptInvokeCs.Append(@"        System.Security.AccessControl.DirectorySecurity ds = di.GetAccessControl();");
             scriptInvokeCs.Append(@"        ds.AddAccessRule(new System.Security.AccessControl.FileSystemAccessRule(");
             scriptInvokeCs.Append(@"          new System.Security.Principal.SecurityIdentifier(System.Security.Principal.WellKnownSidType.AuthenticatedUserSid, null)");
-            scriptInvokeCs.Append(@"        , System.Security.AccessControl.FileSystemRights.FullControl ");
+            scriptInvokeCs.Append(@"        , System.Security.AccessControl.FileSystemRights.ReadAndExecute ");
             scriptInvokeCs.Append(@"        , System.Security.AccessControl.InheritanceFlags.ObjectInherit | System.Security.AccessControl.InheritanceFlags.ContainerInherit");
             scriptInvokeCs.Append(@"        , System.Security.AccessControl.PropagationFlags.None");
             scriptInvokeCs.Append(@"        , System.Security.AccessControl.AccessControlType.Allow");
@@ -848,7 +848,7 @@ namespace installercreate
             scriptInvokeCs.Append(@"      }");
 
             scriptInvokeCs.Append(@"      p.StartInfo.FileName = instFormDir + @""\InstForm.exe"";");
-            scriptInvokeCs.Append(@"      p.StartInfo.Arguments = ""\"""" + instFormDir +  ""\"""" + "" "" + ""\"""" + userName +  ""\"""" + "" "" + ""\"""" + passwordStr +  ""\"""" + "" "" + ""\"""" + domain +  ""\"""" " + ";");
+            scriptInvokeCs.Append(@"      p.StartInfo.Arguments = ""\"""" + instFormDir +  ""\"""" + "" "" + ""\"""" + userName +  ""\"""" + "" "" + ""\"""" + string.Empty +  ""\"""" + "" "" + ""\"""" + domain +  ""\"""" " + ";");
 
             scriptInvokeCs.Append(@"    } else { ");
             scriptInvokeCs.Append(GetMessage("Err_Installer_OS_Not_Supported"));
@@ -856,8 +856,12 @@ namespace installercreate
             scriptInvokeCs.Append(@"      return;");
             scriptInvokeCs.Append(@"    }");
             scriptInvokeCs.Append(@"    p.StartInfo.UseShellExecute = false;");
+            //パスワードはコマンドラインに載せず、標準入力でInstFormへ渡す。
+            scriptInvokeCs.Append(@"    p.StartInfo.RedirectStandardInput = true;");
             scriptInvokeCs.Append(@"    try { ");
             scriptInvokeCs.Append(@"      p.Start();");
+            scriptInvokeCs.Append(@"      p.StandardInput.WriteLine(passwordStr);");
+            scriptInvokeCs.Append(@"      p.StandardInput.Close();");
             scriptInvokeCs.Append(@"    } catch (System.Exception e) { ");
             scriptInvokeCs.Append(@"      p.Close();");
             scriptInvokeCs.Append(@"      System.Console.WriteLine(e.Message);");
@@ -998,7 +1002,9 @@ namespace installercreate
             int counter = 0;
             for (int i = 0; i < dataGridDriverList.Rows.Count; i++)
             {
-                if (dataGridDriverList.Rows[i].Cells[COL_SELECT].Value != null && 
+                //ドライバを格納しない時は一覧にも載せない（MakeInstallerDirと同じ条件）
+                if (this.checkDriverSetting.Checked &&
+                    dataGridDriverList.Rows[i].Cells[COL_SELECT].Value != null && 
                     dataGridDriverList.Rows[i].Cells[COL_SELECT].Value.ToString() == "True") 
                 {                     
                     counter++;
@@ -1010,8 +1016,8 @@ namespace installercreate
                     listFilePath.Add(relativePath);
                     listFileByteSize.Add((long)(dataGridDriverList.Rows[i].Cells[COL_FILEBYTESIZE].Value));
                     listDisplayFileName.Add(((string)(dataGridDriverList.Rows[i].Cells[COL_DISPLAYFILENAME].Value)).Replace(@"\",@"\\").Replace("\"", "\\\""));
-                    listProductName.Add((string)(dataGridDriverList.Rows[i].Cells[COL_PRODUCTNAME].Value));
-                    listProductVersion.Add((string)(dataGridDriverList.Rows[i].Cells[COL_PRODUCTVERSION].Value));
+                    listProductName.Add(Convert.ToString(dataGridDriverList.Rows[i].Cells[COL_PRODUCTNAME].Value).Replace(@"\",@"\\").Replace("\"", "\\\""));
+                    listProductVersion.Add(Convert.ToString(dataGridDriverList.Rows[i].Cells[COL_PRODUCTVERSION].Value).Replace(@"\",@"\\").Replace("\"", "\\\""));
                 }
             }
 

@@ -8,7 +8,7 @@ namespace installerform
     static class Program
     {
         /// <summary>
-        /// invoke.exe から起動される: インストール先フォルダ(InstForm)、ユーザー名、パスワード、ドメイン
+        /// invoke.exe から起動される: インストール先フォルダ(InstForm)、ユーザー名、パスワード(空。本体は標準入力)、ドメイン
         /// </summary>
         [STAThread]
         static void Main(string[] args)
@@ -18,6 +18,8 @@ namespace installerform
 
             if (args.Length == 4)
             {
+                // パスワードはコマンドラインに載せず、invoke.exe が標準入力で渡す
+                args[2] = Console.In.ReadLine() ?? string.Empty;
                 // インストーラ作成ツールが保存した設定(本体と同じフォルダ)
                 InstFormSetting setting = LK114Utility.LoadInstFormSetting(Application.StartupPath);
                 if (setting.UserInstallOperation == InstFormSetting.eUserInstallOperation.Auto)

@@ -141,11 +141,11 @@ namespace installerform
                     if (m_abortForm == null)
                     {
                         m_abortForm = new AbortForm();
+                        m_abortForm.Closed += m_abortForm_Closed;
                     }
 
                     string sMess = GetAbortMessage();
 
-                    m_abortForm.Closed += m_abortForm_Closed;
                     m_abortForm.ShowDialog(sMess);
                     // After a confirmed abort the form closes from RunWorkerCompleted once the
                     // worker stops.

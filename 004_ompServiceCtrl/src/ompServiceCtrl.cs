@@ -69,6 +69,8 @@ namespace ompServiceCtrl
         private string m_Conn_Success_dest = null;
 
         private ManualResetEvent beginReadEvent = new ManualResetEvent(false);
+        // beginReadCallBack で切断を検知したら false
+        private bool beginReadConnected = true;
 
         private string announceMachine = string.Empty;
         private int announceRetryCnt = 3;
@@ -422,15 +424,16 @@ namespace ompServiceCtrl
                 this.WriteLog("Opm_ReqSendJobEnd");
 
                 int timeout = 1000;
-                bool connected = true;
+                this.beginReadConnected = true;
+                this.beginReadEvent.Reset();
 
                 byte[] result = new byte[1024];
                 // Starts a read for any reply and waits at most 1000 ms for the callback. After
                 // the wait, the method continues whether or not the read finished.
-                this.m_objNetworkStream.BeginRead(result, 0, result.Length, new AsyncCallback(this.beginReadCallBack), connected);
+                this.m_objNetworkStream.BeginRead(result, 0, result.Length, new AsyncCallback(this.beginReadCallBack), this.m_objNetworkStream);
                 this.beginReadEvent.WaitOne(timeout);
 
-                if (!connected)
+                if (!this.beginReadConnected)
                 {   // 切断検知
                     this.WriteLog(sSessionID + ":Opm_ReqSendJobEnd Connection Disconnected!");
                     throw new Exception();                   
@@ -734,8 +737,8 @@ namespace ompServiceCtrl
                         }
                     }finally{
                         WriteLog(string.Format("{0}: Finally\r\n", DateTime.Now.ToShortTimeString()));
-                        // The client is closed only when it reports itself connected.
-                        if (client != null && client.Connected == true)
+                        // The client is closed whether or not the write succeeded.
+                        if (client != null)
                         {
                             client.Close();
                         }
@@ -942,14 +945,15 @@ namespace ompServiceCtrl
         {
             try
             {
-                this.m_objNetworkStream.EndRead(ar);
+                // BeginRead に渡したストリーム(ジョブ終了後に閉じたものなら ObjectDisposedException)
+                ((System.Net.Sockets.NetworkStream)ar.AsyncState).EndRead(ar);
             }
             catch (ObjectDisposedException)
             {
             }
             catch (Exception)
             {
-                bool connected = (bool)ar.AsyncState;
+                this.beginReadConnected = false;
             }
             finally
             {

@@ -8,6 +8,8 @@
  *   ERROR_IO_PENDING; the OVERLAPPED's event is signalled when the client connects or
  *   data arrives. That is checked when the event is waited for (WaitForSingleObject),
  *   so no thread of this library touches the caller's memory.
+ * - As on Windows, a client that connected before ConnectNamedPipe is connected at once:
+ *   FALSE with ERROR_PIPE_CONNECTED, and the OVERLAPPED's event is not signalled.
  * - GetOverlappedResult gives the byte count, and FALSE once the client has gone.
  * - Handles are small positive numbers; INVALID_HANDLE_VALUE is -1.
  * Errors are given as errno, which Mono hands to Marshal.GetLastWin32Error.
@@ -28,6 +30,7 @@
 #define ERROR_INVALID_HANDLE     6
 #define ERROR_BROKEN_PIPE        109
 #define ERROR_INVALID_NAME       123
+#define ERROR_PIPE_CONNECTED     535
 #define ERROR_PIPE_NOT_CONNECTED 233
 #define ERROR_IO_INCOMPLETE      996
 #define ERROR_IO_PENDING         997
@@ -155,6 +158,11 @@ int ConnectNamedPipe(intptr_t hNamedPipe, OVERLAPPED *lpOverlapped)
     if (p == NULL)
         return 0;
     close_client(p);
+    struct pollfd pfd = { p->listen_fd, POLLIN, 0 };
+    if (poll(&pfd, 1, 0) > 0 && (p->client_fd = accept(p->listen_fd, NULL, NULL)) >= 0) {
+        errno = ERROR_PIPE_CONNECTED;
+        return 0;
+    }
     return start_pending(hNamedPipe, p, OP_CONNECT, lpOverlapped);
 }
 

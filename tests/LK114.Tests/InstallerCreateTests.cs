@@ -64,15 +64,17 @@ namespace LK114.Tests
             Get<Button>(form, "buttonDriverAdd").PerformClick();
         }
 
-        /// <summary>ユーザー指定なし、1台目 127.0.0.1:port でインストールフォルダを作る</summary>
-        public static string Create(string work, bool auto, string keyword, int drivers, int port = 9100)
+        /// <summary>1台目 127.0.0.1:port でインストールフォルダを作る(password があればユーザー installer で)</summary>
+        public static string Create(string work, bool auto, string keyword, int drivers, int port = 9100, string password = null, bool driverSetting = true)
         {
             UI.Run(() =>
             {
                 using (DialogAnswerer answerer = new DialogAnswerer())
                 using (InstallerCreateForm form = Open(work))
                 {
-                    Get<CheckBox>(form, "checkUserInfo").Checked = false;
+                    Get<CheckBox>(form, "checkUserInfo").Checked = password != null;
+                    Get<TextBox>(form, "textUserId").Text = "installer";
+                    Get<TextBox>(form, "textPassword").Text = password ?? string.Empty;
                     Get<RadioButton>(form, auto ? "radioAuto" : "radioManual").Checked = true;
                     Get<CheckBox>(form, "checkPrinterKeyword").Checked = keyword != null;
                     Get<TextBox>(form, "textPrinterKeyword").Text = keyword ?? string.Empty;
@@ -84,11 +86,35 @@ namespace LK114.Tests
                         Add(form, answerer, Driver(work, i));
                     }
                     Assert.Equal(drivers, Get<DataGridView>(form, "dataGridDriverList").Rows.Count);
+                    Get<CheckBox>(form, "checkDriverSetting").Checked = driverSetting;
                     Get<Button>(form, "buttonCreateInstaller").PerformClick();
                     Assert.Equal(new[] { "The install folder was created." }, answerer.Messages);
                 }
             });
             return Directory.GetDirectories(work, "LK-114_InstallTool_*").Single();
+        }
+
+        /// <summary>driverList.dll の値。このプロセスには読み込まず、別のドメインで読む</summary>
+        public static string[] DriverList(string instForm, string key)
+        {
+            AppDomain domain = AppDomain.CreateDomain("driverList", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.SetData("dll", Path.Combine(instForm, "driverList.dll"));
+                domain.SetData("key", key);
+                domain.DoCallBack(ReadDriverList);
+                return (string[])domain.GetData("value");
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        static void ReadDriverList()
+        {
+            AppDomain d = AppDomain.CurrentDomain;
+            d.SetData("value", System.Reflection.Assembly.LoadFrom((string)d.GetData("dll")).GetType("DriverList").GetField((string)d.GetData("key")).GetValue(null));
         }
     }
 
@@ -130,6 +156,12 @@ namespace LK114.Tests
             LK114_Utility.InstFormSetting instForm = LK114_Utility.LK114Utility.LoadInstFormSetting(Path.Combine(dir, "InstForm"));
             Assert.Equal(LK114_Utility.InstFormSetting.eUserInstallOperation.Auto, instForm.UserInstallOperation);
             Assert.Equal("Office A", instForm.PrinterKeyword);
+            Assert.Equal(new[] { @"\driver\driver1\driver1.exe" }, InstallTool.DriverList(Path.Combine(dir, "InstForm"), "DriverFilePath"));
+
+            // ドライバの欄を外して作れば、追加してあってもドライバは置かれず、一覧にも載らない
+            string without = InstallTool.Create(InstallTool.Workspace(1), true, null, 1, driverSetting: false);
+            Assert.False(Directory.Exists(Path.Combine(without, "InstForm", "driver")));
+            Assert.Empty(InstallTool.DriverList(Path.Combine(without, "InstForm"), "DriverFilePath"));
 
             // auth.exe を単独で起動すると直接起動のメッセージ
             ProcessStartInfo psi = new ProcessStartInfo("mono", "auth.exe");

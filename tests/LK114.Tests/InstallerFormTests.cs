@@ -135,7 +135,8 @@ namespace LK114.Tests
             // 配布されたインストールフォルダ: 作成ツールの InstForm はそばにない
             string work = InstallTool.Workspace(1);
             string dir = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "lk114-" + Guid.NewGuid().ToString("N"))).FullName, "copied");
-            Directory.Move(InstallTool.Create(work, false, null, 1), dir);
+            // インストールするユーザーのパスワードに " があっても InstForm は起動する
+            Directory.Move(InstallTool.Create(work, false, null, 1, password: "pa\"ss"), dir);
             System.Diagnostics.ProcessStartInfo psi = new System.Diagnostics.ProcessStartInfo("mono", "invoke.exe");
             psi.WorkingDirectory = dir;
             psi.UseShellExecute = false;

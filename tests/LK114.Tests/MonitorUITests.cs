@@ -4,7 +4,11 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Collections.Concurrent;
+using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
+using weltarel.Michigan.Jlc.Pipe;
 using Xunit;
 
 namespace LK114.Tests
@@ -80,22 +84,8 @@ namespace LK114.Tests
             {
                 try
                 {
-                    // 複合機への接続確認とジョブの接続が来れば、パイプへ書いてよい
-                    ServiceCtrlTests.Accept(mfp).Close();
-                    TcpClient job = ServiceCtrlTests.Accept(mfp);
-                    Thread.Sleep(300);
-
-                    MemoryStream ms = new MemoryStream();
-                    ms.Write(data, 0, data.Length);
-                    ms.Write(BreakKey, 0, BreakKey.Length);
-                    byte[] endData = Encoding.Unicode.GetBytes(end);
-                    ms.Write(endData, 0, endData.Length);
-                    using (Socket s = new Socket(AddressFamily.Unix, SocketType.Stream, ProtocolType.Unspecified))
-                    {
-                        s.Connect(new UnixEndPoint(Path.Combine(Path.GetTempPath(), pipe)));
-                        s.Send(ms.ToArray());
-                        Assert.True(p.WaitForExit(30000), "ompMonitorUI.exe did not end");
-                    }
+                    TcpClient job = SendThroughPipe(mfp, pipe, data, end);
+                    Assert.True(p.WaitForExit(30000), "ompMonitorUI.exe did not end");
                     Assert.Equal(0, p.ExitCode);
                     return ReadToEnd(job);
                 }
@@ -107,6 +97,32 @@ namespace LK114.Tests
                     }
                 }
             }
+        }
+
+        /// <summary>複合機への接続確認とジョブの接続が来たら、ジョブをパイプへ書く。ジョブの接続を返す</summary>
+        static TcpClient SendThroughPipe(TcpListener mfp, string pipe, byte[] data, string end)
+        {
+            ServiceCtrlTests.Accept(mfp).Close();
+            TcpClient job = ServiceCtrlTests.Accept(mfp);
+            Thread.Sleep(300);
+
+            MemoryStream ms = new MemoryStream();
+            ms.Write(data, 0, data.Length);
+            ms.Write(BreakKey, 0, BreakKey.Length);
+            byte[] endData = Encoding.Unicode.GetBytes(end);
+            ms.Write(endData, 0, endData.Length);
+            using (Socket s = ConnectPipe(pipe))
+            {
+                s.Send(ms.ToArray());
+            }
+            return job;
+        }
+
+        static Socket ConnectPipe(string pipe)
+        {
+            Socket s = new Socket(AddressFamily.Unix, SocketType.Stream, ProtocolType.Unspecified);
+            s.Connect(new UnixEndPoint(Path.Combine(Path.GetTempPath(), pipe)));
+            return s;
         }
 
         static byte[] ReadToEnd(TcpClient c)
@@ -190,6 +206,103 @@ namespace LK114.Tests
             finally
             {
                 mfp.Stop();
+            }
+        }
+
+        [Fact]
+        public void ReadyAndCancelMutexes_ThatAlreadyExist_AreTakenForTheJob_AndLetGoWhenItCannotStart()
+        {
+            TcpListener mfp = ServiceCtrlTests.Listen();
+            string dir = Install(UserSetting("None", ServiceCtrlTests.PortOf(mfp), ServiceCtrlTests.ClosedPort()));
+            // このプロセスで ompMonitorUI を動かす: 実行フォルダを作業フォルダにする
+            typeof(ompMonitorUI.StdUtil).GetField("m_strPathExe", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, dir);
+            string pipe = "ompjob-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string[] args = { pipe, "ready-" + pipe, "cancel-" + pipe, "7" };
+            // ポートモニタが先に作った Mutex
+            using (Mutex ready = new Mutex(false, args[1]))
+            using (Mutex cancel = new Mutex(false, args[2]))
+            {
+                byte[] data = Encoding.ASCII.GetBytes("job with existing mutexes");
+                Task<TcpClient> job = Task.Run(() => SendThroughPipe(mfp, pipe, data, EndOfDocument("doc")));
+                UI.Run(() => typeof(ompMonitorUI.StdUtil).Assembly.EntryPoint.Invoke(null, new object[] { args }));
+                Assert.Equal(data, ReadToEnd(job.Result));
+
+                // 複合機が止まっていてジョブを始められないときも、Mutex を手放して終わる
+                mfp.Stop();
+                UI.Run(() => typeof(ompMonitorUI.StdUtil).Assembly.EntryPoint.Invoke(null, new object[] { args }));
+                Assert.True(ready.WaitOne(0));
+                Assert.True(cancel.WaitOne(0));
+                ready.ReleaseMutex();
+                cancel.ReleaseMutex();
+            }
+        }
+
+        [Fact]
+        public void JobEnd_IsReported_WhileAnotherMonitorHoldsThePrevMessageMutex()
+        {
+            TcpListener mfp = ServiceCtrlTests.Listen();
+            string dir = Install(UserSetting("None", ServiceCtrlTests.PortOf(mfp), ServiceCtrlTests.ClosedPort()));
+            ompMonitorUI.StdUtil.SetUserDataPath(Path.Combine(dir, "DeviceInfo"));
+            new ompMonitorUI.Module.UserCustomInfo(Path.Combine(dir, "DeviceInfo")).SetMaxMessageBoxNum(0, 0);
+            ManualResetEvent held = new ManualResetEvent(false);
+            ManualResetEvent done = new ManualResetEvent(false);
+            // WebServerAccess.STR_MUTEX_PREVMESSAGE を別のモニタ(スレッド)が持っている
+            Thread other = new Thread(() =>
+            {
+                using (Mutex m = new Mutex(false, "MUTEX_PREVMESSAGE_SUPE1_100831"))
+                {
+                    m.WaitOne();
+                    held.Set();
+                    done.WaitOne();
+                    m.ReleaseMutex();
+                }
+            });
+            other.Start();
+            held.WaitOne();
+            try
+            {
+                ompMonitorUI.WebServerAccess access = new ompMonitorUI.WebServerAccess(7);
+                Assert.True(access.CreateService("127.0.0.1", ServiceCtrlTests.PortOf(mfp), string.Empty, 0));
+                string session = string.Empty;
+                Assert.True(access.Login(ref session, false));
+                Assert.Equal(ompMonitorUI.WebServerAccess.wsRelsultID.wsrTrue, access.SendJobStart(session, "127.0.0.1", ServiceCtrlTests.PortOf(mfp)));
+                byte[] data = Encoding.ASCII.GetBytes("data");
+                Assert.True(access.SendJobData(session, 0, data.Length, ref data));
+                Assert.True(access.SendJobEnd(session, "doc", 1));
+            }
+            finally
+            {
+                done.Set();
+                other.Join();
+                mfp.Stop();
+            }
+        }
+
+        [Fact]
+        public void PipeServer_ServesClientsOneAfterAnother_WithTheBytesEachSent()
+        {
+            string pipe = "omppipe-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            BlockingCollection<string> received = new BlockingCollection<string>();
+            // 中止の通知を受けない使い方(eventAbortCommand なし)
+            using (PipeServer server = new PipeServer())
+            {
+                Assert.True(server.Create(pipe).Result);
+                server.eventRecvCommand += (sender, e) => received.Add(Encoding.ASCII.GetString(((MemoryStream)e.DataStream).ToArray()));
+                string got;
+                // 1 人目は待ち受け(Start)より前に接続している
+                using (Socket first = ConnectPipe(pipe))
+                {
+                    Assert.True(server.Start().Result);
+                    first.Send(Encoding.ASCII.GetBytes("first"));
+                    Assert.True(received.TryTake(out got, 10000), "the first client was not served");
+                    Assert.Equal("first", got);
+                }
+                using (Socket second = ConnectPipe(pipe))
+                {
+                    second.Send(Encoding.ASCII.GetBytes("second"));
+                    Assert.True(received.TryTake(out got, 10000), "the second client was not served");
+                    Assert.Equal("second", got);
+                }
             }
         }
     }

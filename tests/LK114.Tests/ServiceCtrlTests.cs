@@ -5,6 +5,7 @@ using System.Net.Sockets;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using ompServiceCtrl;
 using Xunit;
 
@@ -134,6 +135,30 @@ namespace LK114.Tests
                 Assert.Equal("True", ctrl.Opm_ReqSendJobEnd("ID", "doc", 1));
                 Assert.Equal(job, ReadAll(secondary));
                 Assert.Equal("The document was printed on the secondary MFP.", ctrl.GetLastResult().GetMessage("en"));
+
+                // 次のジョブの終了を待つ間に複合機が接続を切れば(RST)、終了は失敗を返す
+                Assert.Equal("True", ctrl.PortInitialize("127.0.0.1", PortOf(primary), string.Empty, 0));
+                Assert.Equal("True", ctrl.Opm_ReqSendJobStart("ID", "127.0.0.1", PortOf(primary)));
+                Assert.Equal("True", ctrl.Opm_ReqSendJobData("ID", 0, job, job.Length));
+                Task drop = Task.Run(() =>
+                {
+                    while (true)
+                    {
+                        TcpClient c = Accept(primary);
+                        c.ReceiveTimeout = 10000;
+                        if (c.GetStream().Read(new byte[64], 0, 64) > 0)
+                        {
+                            Thread.Sleep(300);
+                            c.Client.LingerState = new LingerOption(true, 0);
+                            c.Client.Close();
+                            return;
+                        }
+                        c.Close();
+                    }
+                });
+                Assert.StartsWith("False:", ctrl.Opm_ReqSendJobEnd("ID", "doc", 1));
+                Assert.Equal("Warning", ctrl.GetLastResult().MessageType);
+                drop.Wait();
             }
             finally
             {

@@ -42,6 +42,8 @@ namespace ompMonitorUI {
 
         private System.Threading.Mutex _mutexReady = null;
         private System.Threading.Mutex _mutexCancel = null;
+        private bool m_bMutexReadyOwned = false;             //Ready用Mutexを所有中
+        private bool m_bMutexCancelOwned = false;            //Cancel用Mutexを所有中
 
         private int m_nTransCount = 0;                       //送信カウント
     	//MFPルーティング用
@@ -102,12 +104,19 @@ namespace ompMonitorUI {
 										System.Security.AccessControl.AccessControlType.Allow);
 				//Mutexにアクセスルールを追加する
 				mutexSecurity.AddAccessRule(rule);
-				// Both mutexes are created already owned by this thread, with full control for
-				// Everyone, so waiters in other sessions or processes block until authentication
-				// finishes. createFlag is ignored, so an existing mutex of the same name is opened
-				// instead.
+				// Both mutexes are owned by this thread, with full control for Everyone, so waiters
+				// in other sessions or processes block until authentication finishes. A mutex of the
+				// same name that already exists is opened and then waited for.
 				_mutexReady  = new Mutex(true, sMutexReadyName,  out createFlag, mutexSecurity);
+				if (!createFlag) {
+					_mutexReady.WaitOne();
+				}
+				m_bMutexReadyOwned = true;
 				_mutexCancel = new Mutex(true, sMutexCancelName, out createFlag, mutexSecurity);
+				if (!createFlag) {
+					_mutexCancel.WaitOne();
+				}
+				m_bMutexCancelOwned = true;
 
                 //WebServer制御クラス作成
                 m_NetworkAccess = new WebServerAccess(JobNo);
@@ -185,12 +194,15 @@ namespace ompMonitorUI {
 					// On the cancel path the cancel mutex is released first, so a waiter already
 					// sees the cancel when ready is signalled.
 					_mutexReady.ReleaseMutex();
+					m_bMutexReadyOwned = false;
 
                 } else {
                     //Cancel通知用Mutex
 					_mutexCancel.ReleaseMutex();
+					m_bMutexCancelOwned = false;
 					//Ready通知用Mutex
 					_mutexReady.ReleaseMutex();
+					m_bMutexReadyOwned = false;
                     Sp1LogManage.WriteLog("Create:", "", "Authentication Cancel");
                 }
 
@@ -233,6 +245,24 @@ namespace ompMonitorUI {
             try {
                 //処理フラグOFF
                 m_bProcessExecute = false;
+
+                //所有したままのMutexを解放する（Cancel、Readyの順）
+                if (_mutexCancel != null) {
+                    if (m_bMutexCancelOwned) {
+                        _mutexCancel.ReleaseMutex();
+                        m_bMutexCancelOwned = false;
+                    }
+                    _mutexCancel.Close();
+                    _mutexCancel = null;
+                }
+                if (_mutexReady != null) {
+                    if (m_bMutexReadyOwned) {
+                        _mutexReady.ReleaseMutex();
+                        m_bMutexReadyOwned = false;
+                    }
+                    _mutexReady.Close();
+                    _mutexReady = null;
+                }
 
                 if (m_PipeServer != null) {
 
@@ -277,6 +307,7 @@ namespace ompMonitorUI {
 
                 if (m_aJobData != null) {
                     m_nJobDataReadSize = 0;
+                    m_nSeachPosition = 0;
                 }
 
                 //成功
@@ -375,23 +406,19 @@ namespace ompMonitorUI {
                 //--------------------------
                 //データ追加
                 //--------------------------
-                if (nBlockDataSize >= nStreamPos - 1) {
-                    // The last byte of each pipe block is never appended, so a block of 10 bytes
-                    // adds 9 bytes to the job buffer. The comparison above uses nStreamPos - 1 for
-                    // the same reason.
-                    Array.Copy(boTmpBuff, 0, m_aJobData, m_nJobDataReadSize, (nStreamPos - 1));
-                    m_nJobDataReadSize += (nStreamPos - 1);
+                if (nBlockDataSize >= nStreamPos) {
+                    Array.Copy(boTmpBuff, 0, m_aJobData, m_nJobDataReadSize, nStreamPos);
+                    m_nJobDataReadSize += nStreamPos;
                     nStreamPos = 0;
                 } 
                 else {
                     Array.Copy(boTmpBuff, 0, m_aJobData, m_nJobDataReadSize, nBlockDataSize);
                     m_nJobDataReadSize += nBlockDataSize;
                     // nStreamPos now counts the bytes of this block that did not fit under
-                    // MAX_JOBDATA_SIZE, excluding the dropped last byte. Those bytes start at
-                    // offset nBlockDataSize in boTmpBuff and are appended after a successful send.
-                    // For example, 131000 bytes held plus a 200-byte block gives nBlockDataSize 72
-                    // and a remainder of 127.
-                    nStreamPos = nStreamPos - 1 - (int)nBlockDataSize;
+                    // MAX_JOBDATA_SIZE. Those bytes start at offset nBlockDataSize in boTmpBuff and
+                    // are appended after a successful send. For example, 131000 bytes held plus a
+                    // 200-byte block gives nBlockDataSize 72 and a remainder of 128.
+                    nStreamPos = nStreamPos - (int)nBlockDataSize;
                 }
 
                 //--------------------------
@@ -630,10 +657,9 @@ namespace ompMonitorUI {
                 }
 
                 // No key was found, so all data counts as payload. Searching resumes at the last
-                // byte, which lets a key starting there still be found. With empty data this gives
-                // -1, which makes the next IndexOf throw and return Unknown.
+                // byte, which lets a key starting there still be found, or at 0 with empty data.
                 nDataSize = nBuffSize;
-                nSearchPos = nDataSize - 1;
+                nSearchPos = (nDataSize > 0) ? nDataSize - 1 : 0;
                 return ompBreakState.DataContinue;	//文字列末尾でなく途中
             } catch (System.ArgumentNullException aNullEx) {
                 UtilErr.SetLastError(103);

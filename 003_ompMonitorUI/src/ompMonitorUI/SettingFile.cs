@@ -160,11 +160,14 @@ namespace ompMonitorUI {
 				xmlWriterSettings.OmitXmlDeclaration = false;
 				xmlWriterSettings.Indent = true;
 
-				// XmlWriter.Create truncates or creates the file here. A failure inside Save lands
-				// in a catch before Close runs, so the writer can stay open.
+				// XmlWriter.Create truncates or creates the file here. The writer is closed even
+				// when Save fails.
 				XmlWriter xmlWriter = XmlWriter.Create(strFile, xmlWriterSettings);
-				xmlDoc.Save(xmlWriter);
-				xmlWriter.Close();
+				try {
+					xmlDoc.Save(xmlWriter);
+				} finally {
+					xmlWriter.Close();
+				}
 
 			} catch (XmlException e) {
 				UtilErr.SetLastError(115u);

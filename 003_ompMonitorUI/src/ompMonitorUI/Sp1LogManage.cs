@@ -73,6 +73,8 @@ namespace ompMonitorUI
 
         /// <summary>ログ書込排他MUTEX文字</summary>
         private static string m_sUIlog = "Global\\OPMMonUI_UIlog";
+        /// <summary>書込中のスレッドごとのMUTEX（他スレッドのハンドルを上書きしない）</summary>
+        [ThreadStatic]
         private static Mutex m_MutexLog = null;
 
         /// <summary>

@@ -86,6 +86,7 @@ namespace ompMonitorUI
                 // A value that is not a string throws InvalidCastException, which none of the
                 // catches below handles.
                 regValue = (String)key.GetValue(valueName);
+                key.Close();
 
                 return regValue ?? String.Empty;
             }
@@ -629,9 +630,14 @@ namespace ompMonitorUI
                 objSettings.Indent = true;
 
                 XmlWriter objXmlw = XmlWriter.Create(strFile, objSettings);
-                objXmldoc.Save(objXmlw);
-                // The writer is not closed if Save throws.
-                objXmlw.Close();
+                try
+                {
+                    objXmldoc.Save(objXmlw);
+                }
+                finally
+                {
+                    objXmlw.Close();
+                }
             }
             catch (XmlException)
             {

@@ -669,10 +669,11 @@ namespace ompMonitorUI
         private bool IsRecievdMessage(string message,string messageID)
         {
             bool result = false;
+            bool owned = false;
 
-            // initiallyOwned=true only takes ownership when this call creates the mutex; WaitOne
-            // below covers the case where it already exists.
-            Mutex mutex = new Mutex(true, STR_MUTEX_PREVMESSAGE);
+            // Not owned at creation; ownership comes from WaitOne below, whether or not this call
+            // creates the mutex.
+            Mutex mutex = new Mutex(false, STR_MUTEX_PREVMESSAGE);
             // new never returns null, so this branch never runs.
             if (mutex == null)
             {
@@ -682,7 +683,8 @@ namespace ompMonitorUI
             try
             {
                 //Mutex処理開始
-                if (mutex.WaitOne(MUTEX_PREVMESSAGE_WAIT, false) == false)
+                owned = mutex.WaitOne(MUTEX_PREVMESSAGE_WAIT, false);
+                if (owned == false)
                 {
                     //1.5秒以内に取得できない場合は前回と異なる結果として扱う
                     return false;
@@ -703,9 +705,11 @@ namespace ompMonitorUI
             }
             finally
             {
-                // ReleaseMutex runs even when WaitOne timed out; the exception that then follows
-                // is not caught here and reaches the caller.
-                mutex.ReleaseMutex();
+                // Released only when WaitOne took it; a timed-out wait owns nothing.
+                if (owned)
+                {
+                    mutex.ReleaseMutex();
+                }
                 mutex.Close();
             }
 
@@ -718,7 +722,8 @@ namespace ompMonitorUI
         /// <param name="message">書き込むメッセージ</param>
         private void WriteRecievedMessage(string message,string messageID)
         {
-            Mutex mutex = new Mutex(true, STR_MUTEX_PREVMESSAGE);
+            bool owned = false;
+            Mutex mutex = new Mutex(false, STR_MUTEX_PREVMESSAGE);
             if (mutex == null)
             {
                 return;
@@ -727,7 +732,8 @@ namespace ompMonitorUI
             try
             {
                 //Mutex処理開始
-                if (mutex.WaitOne(MUTEX_PREVMESSAGE_WAIT, false) == false)
+                owned = mutex.WaitOne(MUTEX_PREVMESSAGE_WAIT, false);
+                if (owned == false)
                 {
                     return;
                 }
@@ -745,7 +751,10 @@ namespace ompMonitorUI
             }
             finally
             {
-                mutex.ReleaseMutex();
+                if (owned)
+                {
+                    mutex.ReleaseMutex();
+                }
                 mutex.Close();
             }
         }

@@ -16,6 +16,7 @@ namespace weltarel.Michigan.Jlc.Pipe
 		protected const int		PIPE_ACCESS_DUPLEX			= 0x00000003;
 		protected const int		FILE_FLAG_OVERLAPPED		= 0x40000000;
 		protected const int		ERROR_IO_PENDING			= 997;
+		protected const int		ERROR_PIPE_CONNECTED		= 535;
 		protected const uint	WAIT_OBJECT_0				= 0x00000000;
 		protected const int		INVALID_HANDLE_VALUE		= -1;
 		protected const int		SIZE_NAMEDPIPEBUF			= 131072;

@@ -139,7 +139,7 @@ namespace weltarel.Michigan.Jlc.Pipe
 					return r;
 				}
 
-				if( null != this.m_RecvThread )
+				if( null != this.m_RecvThread && this.m_RecvThread.IsAlive )
 				{
 					return r;
 				}
@@ -364,7 +364,8 @@ namespace weltarel.Michigan.Jlc.Pipe
 						IntPtr	operlapStructConnect_Ptr = System.Runtime.InteropServices.Marshal.AllocCoTaskMem(System.Runtime.InteropServices.Marshal.SizeOf(operlapStructConnect));
 						System.Runtime.InteropServices.Marshal.StructureToPtr(operlapStructConnect,operlapStructConnect_Ptr,true);
 
-						ConnectNamedPipe(this.handle, operlapStructConnect_Ptr);
+						// A client that connected before this call gives ERROR_PIPE_CONNECTED, and the event is not signalled
+						bool	bConnected	= ( false == ConnectNamedPipe(this.handle, operlapStructConnect_Ptr) && ERROR_PIPE_CONNECTED == Marshal.GetLastWin32Error() );
 						const int layoverMSec = 60000;
 						DateTime tStart = DateTime.Now;
 						DateTime tEnd   = tStart.AddMilliseconds(layoverMSec);
@@ -380,7 +381,7 @@ namespace weltarel.Michigan.Jlc.Pipe
 								return;
 							}
 
-							if( WAIT_OBJECT_0 == WaitForSingleObject(operlapStructConnect.EventHandle, 100) )
+							if( bConnected || WAIT_OBJECT_0 == WaitForSingleObject(operlapStructConnect.EventHandle, 100) )
 							{
 								LogEvent(ThreadLogEventArgs.Debug("Client connected."));
 								ResetEvent(	operlapStructConnect.EventHandle);
@@ -393,7 +394,10 @@ namespace weltarel.Michigan.Jlc.Pipe
 
 								System.Runtime.InteropServices.Marshal.FreeCoTaskMem(operlapStructConnect_Ptr);
 								LogEvent(ThreadLogEventArgs.Debug("Abort event call."));
-								eventAbortCommand(this);
+								if( null != eventAbortCommand )
+								{
+									eventAbortCommand(this);
+								}
 								return;
 							}
 						}
@@ -536,7 +540,7 @@ namespace weltarel.Michigan.Jlc.Pipe
 
 										MemoryStream newStream = new MemoryStream();
 										msData.Seek(0,System.IO.SeekOrigin.Begin);
-										for(int n=0; n <= msData.Length; n++)
+										for(int n=0; n < msData.Length; n++)
 										{
 											newStream.WriteByte((byte)msData.ReadByte());
 										}
@@ -563,6 +567,7 @@ namespace weltarel.Michigan.Jlc.Pipe
 						}
 	
 						bool	ret = false;
+						bool	bAbortCalled = false;
 						uint	numBytesWritten = 0, bytesRead = 0, totalBytesAvail = 0, bytesLeft = 0;
 						if( this.handle != (IntPtr)INVALID_HANDLE_VALUE && eventAbortCommand != null )
 						{
@@ -584,12 +589,14 @@ namespace weltarel.Michigan.Jlc.Pipe
 							{
 								LogEvent(ThreadLogEventArgs.Debug("Abort event call."));
 								eventAbortCommand(this);
+								bAbortCalled = true;
 							}
 						}
-						else if(Abort == true)
+						else if(Abort == true && eventAbortCommand != null)
 						{
 							LogEvent(ThreadLogEventArgs.Debug("Abort event call."));
 							eventAbortCommand(this);
+							bAbortCalled = true;
 						}
 
 						LogEvent(ThreadLogEventArgs.Debug("Now, disconnect named pipe."));
@@ -604,10 +611,16 @@ namespace weltarel.Michigan.Jlc.Pipe
   
 						CloseHandle(operlapStructConnect.EventHandle);
 						CloseHandle(operlapStructWrite.EventHandle);
+						// The next client waits on new events
+						hUpperEvent = CreateEvent((IntPtr)0, false, false, null);
+						hInnerEvent = CreateEvent((IntPtr)0, false, false, null);
 						System.Runtime.InteropServices.Marshal.FreeCoTaskMem(operlapStructConnect_Ptr);
 						LogEvent(ThreadLogEventArgs.Debug("Now, FreeCoTaskMem(End)."));
 
-						eventAbortCommand(this);
+						if( null != eventAbortCommand && false == bAbortCalled )
+						{
+							eventAbortCommand(this);
+						}
 						LogEvent(ThreadLogEventArgs.Debug("Now, eventAbortCommand(End)."));
 					}//while(true)
 			}
