@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -22,6 +23,9 @@ namespace LK114.Tests
 
         static UI()
         {
+            // 代役のセットアップが登録するインストール先(HKLM)をこのテスト用の Mono レジストリに置く。
+            // Mono はレジストリを最初に開いたときの場所を使い続けるので、どのフォームよりも先に決める
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Path.GetTempPath(), "lk114-registry-" + Guid.NewGuid().ToString("N")));
             Thread t = new Thread(() =>
             {
                 SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());

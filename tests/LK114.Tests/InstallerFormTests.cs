@@ -14,12 +14,6 @@ namespace LK114.Tests
     /// </summary>
     public class InstallerFormTests
     {
-        static InstallerFormTests()
-        {
-            // 代役のセットアップが登録するインストール先(HKLM)をこのテスト用の Mono レジストリに置く
-            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Path.GetTempPath(), "lk114-registry-" + Guid.NewGuid().ToString("N")));
-        }
-
         /// <summary>work の下で実行されたインストーラ(記録の行: 日時 パス 引数)</summary>
         static string[] Runs(string work)
         {
