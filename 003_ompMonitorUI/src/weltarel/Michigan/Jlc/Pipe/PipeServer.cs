@@ -63,12 +63,12 @@ namespace weltarel.Michigan.Jlc.Pipe
 			{
 				if( null == sPipeName )
 				{
-					r = r.SetError(14, string.Format("PipeServer::Invalid parameter."));
+					r = r.SetError(ErrorCode.Server_14_04_InvalidParameter, string.Format("PipeServer::Invalid parameter."));
 					return r;
 				}
 				if( false == this.IsInvalid )
 				{
-					r = r.SetError(15, string.Format("PipeServer::Request timing."));
+					r = r.SetError(ErrorCode.Server_15_04_RequestTiming, string.Format("PipeServer::Request timing."));
 					return r;
 				}
 
@@ -97,15 +97,15 @@ namespace weltarel.Michigan.Jlc.Pipe
 				
 				// Pipe mode 0x00000008: PIPE_REJECT_REMOTE_CLIENTS
 				this.handle = CreateNamedPipe(sPipeName, (uint)(PIPE_ACCESS_DUPLEX | FILE_FLAG_OVERLAPPED), 
-					0x00000008, 1, 131072, 131072, 0, aSECURITY_ATTRIBUTES_Ptr);
+					0x00000008, 1, SIZE_NAMEDPIPEBUF, SIZE_NAMEDPIPEBUF, 0, aSECURITY_ATTRIBUTES_Ptr);
 
 				System.Runtime.InteropServices.Marshal.FreeCoTaskMem(SecurityDescriptor_Ptr);
 				System.Runtime.InteropServices.Marshal.FreeCoTaskMem(aSECURITY_ATTRIBUTES_Ptr);
 
-				if( ((IntPtr)(-1)).ToInt32() == this.handle.ToInt32() )
+				if( INVALID_HANDLE_VALUE == this.handle.ToInt32() )
 				{
 					int nError = Marshal.GetLastWin32Error();
-					r = r.SetError(13, string.Format("Win32::CreateNamedPipe failed. CODE:{0}", nError));
+					r = r.SetError(ErrorCode.Server_13_15_CreateNamedPipe, string.Format("Win32::CreateNamedPipe failed. CODE:{0}", nError));
 					return r;
 				}
 				m_sFullName = sPipeName;
@@ -116,12 +116,12 @@ namespace weltarel.Michigan.Jlc.Pipe
 			}
 			catch( OutOfMemoryException ex)
 			{
-				r = r.SetError(11, ex);
+				r = r.SetError(ErrorCode.Server_11_15_OutOfMemoryException, ex);
 				return r;
 			}
 			catch(Exception ex)
 			{
-				r = r.SetError(17, ex);
+				r = r.SetError(ErrorCode.Server_17_15_Exception, ex);
 				return r;
 			}
 		}
@@ -135,7 +135,7 @@ namespace weltarel.Michigan.Jlc.Pipe
 			{
 				if( true == this.IsInvalid )
 				{
-					r = r.SetError(16, string.Format("PipeServer::Request timing."));
+					r = r.SetError(ErrorCode.Server_16_15_RequestTiming, string.Format("PipeServer::Request timing."));
 					return r;
 				}
 
@@ -152,32 +152,32 @@ namespace weltarel.Michigan.Jlc.Pipe
 			}
 			catch( OutOfMemoryException ex)
 			{
-				r = r.SetError(18, ex);
+				r = r.SetError(ErrorCode.Server_18_15_OutOfMemoryException, ex);
 				return r;
 			}
 			catch( ThreadStateException ex)
 			{
-				r = r.SetError(19, ex);
+				r = r.SetError(ErrorCode.Server_19_15_ThreadStateException, ex);
 				return r;
 			}
 			catch( InvalidOperationException ex)
 			{
-				r = r.SetError(20, ex);
+				r = r.SetError(ErrorCode.Server_20_15_InvalidOperationException, ex);
 				return r;
 			}
 			catch( System.Security.SecurityException ex)
 			{
-				r = r.SetError(21, ex);
+				r = r.SetError(ErrorCode.Server_21_15_SecurityException, ex);
 				return r;
 			}
 			catch( ArgumentNullException ex)
 			{
-				r = r.SetError(22, ex);
+				r = r.SetError(ErrorCode.Server_22_15_ArgumentNullException, ex);
 				return r;
 			}
 			catch(Exception ex)
 			{
-				r = r.SetError(23, ex);
+				r = r.SetError(ErrorCode.Server_23_15_Exception, ex);
 				return r;
 			}
 		}
@@ -208,17 +208,17 @@ namespace weltarel.Michigan.Jlc.Pipe
 			}
 			catch( OutOfMemoryException ex)
 			{
-				r = r.SetError(24, ex);
+				r = r.SetError(ErrorCode.Server_24_15_OutOfMemoryException, ex);
 				return r;
 			}
 			catch( ThreadStateException ex)
 			{
-				r = r.SetError(25, ex);
+				r = r.SetError(ErrorCode.Server_25_15_ThreadStateException, ex);
 				return r;
 			}
 			catch(Exception ex)
 			{
-				r = r.SetError(26, ex);
+				r = r.SetError(ErrorCode.Server_26_15_Exception, ex);
 				return r;
 			}
 		}
@@ -231,17 +231,17 @@ namespace weltarel.Michigan.Jlc.Pipe
 			{
 				if( null == Response )
 				{
-					r = r.SetError(37, string.Format("PipeServer::Invalid parameter."));
+					r = r.SetError(ErrorCode.Server_37_04_InvalidParameter, string.Format("PipeServer::Invalid parameter."));
 					return r;
 				}
 				else if( null == this.m_RecvThread )
 				{
-					r = r.SetError(30, string.Format("PipeServer::Request timing."));
+					r = r.SetError(ErrorCode.Server_30_15_RequestTiming, string.Format("PipeServer::Request timing."));
 					return r;
 				}
 				else if( false == this.m_RecvThread.IsAlive)
 				{
-					r = r.SetError(31, string.Format("PipeServer::Request timing."));
+					r = r.SetError(ErrorCode.Server_31_15_RequestTiming, string.Format("PipeServer::Request timing."));
 					return r;
 				}
 
@@ -259,7 +259,7 @@ namespace weltarel.Michigan.Jlc.Pipe
 				}
 
 				OVERLAPPED	sOverLap	= new OVERLAPPED();	ZeroMemory(ref sOverLap);
-				IntPtr	hEvent		= CreateEvent((IntPtr)0, true, false, null);	
+				IntPtr	hEvent		= CreateEvent(IntPtr.Zero, true, false, null);	
 				sOverLap.EventHandle = hEvent;
 
 				IntPtr sOverLap_Ptr = System.Runtime.InteropServices.Marshal.AllocCoTaskMem(System.Runtime.InteropServices.Marshal.SizeOf(sOverLap));
@@ -268,7 +268,7 @@ namespace weltarel.Michigan.Jlc.Pipe
 				IntPtr buffmem = System.Runtime.InteropServices.Marshal.AllocHGlobal(buffer.Length);
 				System.Runtime.InteropServices.Marshal.Copy(buffer,0,buffmem,buffer.Length);
 
-				res = WriteFile(this.handle, buffmem, (uint)lengthToWrite, out numBytesWritten, sOverLap_Ptr);
+				res = WriteFile(this.handle, buffmem, lengthToWrite, out numBytesWritten, sOverLap_Ptr);
 				if( true == res && lengthToWrite == numBytesWritten)
 				{
 					// Transmission succeeded, free event buffer object
@@ -283,7 +283,7 @@ namespace weltarel.Michigan.Jlc.Pipe
 					int nError = Marshal.GetLastWin32Error();
 					if( false == res && nError != ERROR_IO_PENDING )
 					{
-						r = r.SetError(35, string.Format("Win32::WriteFile failed. CODE:{0}", nError));
+						r = r.SetError(ErrorCode.Server_35_15_WriteFile, string.Format("Win32::WriteFile failed. CODE:{0}", nError));
 
 						CloseHandle(sOverLap.EventHandle);
 
@@ -304,32 +304,32 @@ namespace weltarel.Michigan.Jlc.Pipe
 			}
  			catch( System.ObjectDisposedException ex)
 			{
-				r = r.SetError(32, ex);
+				r = r.SetError(ErrorCode.Server_32_15_ObjectDisposedException, ex);
 				return r;
 			}
 			catch( NotSupportedException ex)
 			{
-				r = r.SetError(33, ex);
+				r = r.SetError(ErrorCode.Server_33_15_NotSupportedException, ex);
 				return r;
 			}
 			catch( System.IO.IOException ex)
 			{
-				r = r.SetError(34, ex);
+				r = r.SetError(ErrorCode.Server_34_15_IOException, ex);
 				return r;
 			}
 			catch (ArgumentNullException ex)
 			{
-				r = r.SetError(38, ex);
+				r = r.SetError(ErrorCode.Server_38_11_ArgumentNullException, ex);
 				return r;
 			}
 			catch (ArgumentException ex)
 			{
-				r = r.SetError(39, ex);
+				r = r.SetError(ErrorCode.Server_39_11_ArgumentException, ex);
 				return r;
 			}
 			catch (OutOfMemoryException ex)
 			{
-				r = r.SetError(40, ex);
+				r = r.SetError(ErrorCode.Server_40_11_OutOfMemoryException, ex);
 				return r;
 			}
 		}
@@ -343,8 +343,8 @@ namespace weltarel.Michigan.Jlc.Pipe
 			OVERLAPPED				operlapStructConnect		= new OVERLAPPED();
 			OVERLAPPED				operlapStructWrite			= new OVERLAPPED();
 
-			IntPtr					hUpperEvent					= CreateEvent((IntPtr)0, false, false, null);
-			IntPtr					hInnerEvent					= CreateEvent((IntPtr)0, false, false, null);
+			IntPtr					hUpperEvent					= CreateEvent(IntPtr.Zero, false, false, null);
+			IntPtr					hInnerEvent					= CreateEvent(IntPtr.Zero, false, false, null);
 
 			MemoryStream			msData						= new MemoryStream();
 
@@ -403,8 +403,8 @@ namespace weltarel.Michigan.Jlc.Pipe
 						}
 
 						bool							pending					= false;
-						IntPtr							overlapPtr				= (IntPtr)0;
-						IntPtr							buf						= (IntPtr)0;
+						IntPtr							overlapPtr				= IntPtr.Zero;
+						IntPtr							buf						= IntPtr.Zero;
 						tStart = DateTime.Now;
 						tEnd   = tStart.AddMilliseconds(layoverMSec);
 						bool							Abort					= false;
@@ -487,7 +487,7 @@ namespace weltarel.Michigan.Jlc.Pipe
 									}
 									catch( Exception ex)
 									{
-										this.LogEvent(ThreadLogEventArgs.Error(41, ex));
+										this.LogEvent(ThreadLogEventArgs.Error(ErrorCode.Server_41_Exception, ex));
 										break;
 									}
 
@@ -512,7 +512,7 @@ namespace weltarel.Michigan.Jlc.Pipe
 								}
 								catch( Exception ex)
 								{
-									this.LogEvent(ThreadLogEventArgs.Error(45, ex));
+									this.LogEvent(ThreadLogEventArgs.Error(ErrorCode.Server_45_Exception, ex));
 									System.Runtime.InteropServices.Marshal.FreeHGlobal(buf);
 									System.Runtime.InteropServices.Marshal.FreeCoTaskMem(overlapPtr);
 									break;
@@ -560,7 +560,7 @@ namespace weltarel.Michigan.Jlc.Pipe
 								}
 								catch( Exception ex)
 								{
-									this.LogEvent(ThreadLogEventArgs.Error(43, ex));
+									this.LogEvent(ThreadLogEventArgs.Error(ErrorCode.Server_43_Exception, ex));
 									break;
 								}
 							}
@@ -573,8 +573,7 @@ namespace weltarel.Michigan.Jlc.Pipe
 						{
 							try
 							{
-								IntPtr pi_ptr = (IntPtr)0;
-								bool ret2 = PeekNamedPipe(this.handle, pi_ptr, 0, out bytesRead, out totalBytesAvail, out bytesLeft);
+								bool ret2 = PeekNamedPipe(this.handle, IntPtr.Zero, 0, out bytesRead, out totalBytesAvail, out bytesLeft);
 								if(false == ret2)
 								{
 									totalBytesAvail = 0;
@@ -584,7 +583,7 @@ namespace weltarel.Michigan.Jlc.Pipe
 							{
 								totalBytesAvail = 0;
 							}
-							ret=WriteFile(this.handle, (IntPtr)0, 0, out numBytesWritten, (IntPtr)0);
+							ret=WriteFile(this.handle, IntPtr.Zero, 0, out numBytesWritten, IntPtr.Zero);
 							if (0 == totalBytesAvail && false == ret && tEnd < DateTime.Now)
 							{
 								LogEvent(ThreadLogEventArgs.Debug("Abort event call."));
@@ -605,15 +604,15 @@ namespace weltarel.Michigan.Jlc.Pipe
 						if( DisconnectNamedPipe(this.handle) == false )
 						{
 							int ni = Marshal.GetLastWin32Error();
-							LogEvent(ThreadLogEventArgs.Fatal(44, string.Format("Disconnect namaed pipe failed [WIN32:{0}], exit.", ni), null));
+							LogEvent(ThreadLogEventArgs.Fatal(ErrorCode.Server_44_FailedDisconnectedNamedPipe, string.Format("Disconnect namaed pipe failed [WIN32:{0}], exit.", ni), null));
 						}
 						LogEvent(ThreadLogEventArgs.Debug("Now, DisconnectNamedPipe(End)."));
   
 						CloseHandle(operlapStructConnect.EventHandle);
 						CloseHandle(operlapStructWrite.EventHandle);
 						// The next client waits on new events
-						hUpperEvent = CreateEvent((IntPtr)0, false, false, null);
-						hInnerEvent = CreateEvent((IntPtr)0, false, false, null);
+						hUpperEvent = CreateEvent(IntPtr.Zero, false, false, null);
+						hInnerEvent = CreateEvent(IntPtr.Zero, false, false, null);
 						System.Runtime.InteropServices.Marshal.FreeCoTaskMem(operlapStructConnect_Ptr);
 						LogEvent(ThreadLogEventArgs.Debug("Now, FreeCoTaskMem(End)."));
 
@@ -626,7 +625,7 @@ namespace weltarel.Michigan.Jlc.Pipe
 			}
 			catch(Exception ex)
 			{
-				LogEvent(ThreadLogEventArgs.Fatal(46, string.Format("RecvMain Exception:{0}", ex.Message), ex));
+				LogEvent(ThreadLogEventArgs.Fatal(ErrorCode.Server_46_ExceptionRecvMain, string.Format("RecvMain Exception:{0}", ex.Message), ex));
 			}
 		}
 
