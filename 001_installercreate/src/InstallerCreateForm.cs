@@ -75,14 +75,14 @@ namespace installercreate
             this.openFileDialog1.Filter = installercreate.Properties.Resources.Dialog_File_Select_Kind;
 
 
-            for (int i = 0; i <= 6; i++)
+            for (int i = COL_SELECT; i <= COL_PRODUCTVERSION; i++)
             {
-                if (i > 1) //For ReadOnly. Not To Input
+                if (i > COL_DISPLAYFILENAME) //For ReadOnly. Not To Input
                 {
                     this.dataGridDriverList.Columns[i].DefaultCellStyle.BackColor = Color.LightCyan;
                     this.dataGridDriverList.Columns[i].ReadOnly = true;
                 }
-                if (i > 2) //For No Display. It must be hidden,but it is needed of processing.
+                if (i > COL_FILEPATH) //For No Display. It must be hidden,but it is needed of processing.
                 {
                     this.dataGridDriverList.Columns[i].Visible = false;
                 }

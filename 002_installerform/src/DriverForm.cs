@@ -96,7 +96,7 @@ namespace installerform
                     dataGridDriverList.Columns[i].ReadOnly = true;
                 }
                 // Leaves only the select and display name columns visible.
-                if (i > 1)
+                if (i > COL_DISPLAYFILENAME)
                 {
                     dataGridDriverList.Columns[i].Visible = false;
                 }
@@ -130,11 +130,11 @@ namespace installerform
                 if (dataGridDriverList.Rows[i].Cells[COL_SELECT].Value != null &&
                     (bool)dataGridDriverList.Rows[i].Cells[COL_SELECT].Value == true)
                 {
-                    string sPath = m_targetDir + dataGridDriverList.Rows[i].Cells[(int)COL_FILEPATH].Value;
-                    string sProductName = (string)dataGridDriverList.Rows[i].Cells[(int)COL_PRODUCTNAME].Value;
-                    string sProductVersion = (string)dataGridDriverList.Rows[i].Cells[(int)COL_PRODUCTVERSION].Value;
+                    string sPath = m_targetDir + dataGridDriverList.Rows[i].Cells[COL_FILEPATH].Value;
+                    string sProductName = (string)dataGridDriverList.Rows[i].Cells[COL_PRODUCTNAME].Value;
+                    string sProductVersion = (string)dataGridDriverList.Rows[i].Cells[COL_PRODUCTVERSION].Value;
                     // Unboxing needs a long, which Init stores from the long[] list.
-                    long sFileByteSize = (long)dataGridDriverList.Rows[i].Cells[(int)COL_FILEBYTESIZE].Value;
+                    long sFileByteSize = (long)dataGridDriverList.Rows[i].Cells[COL_FILEBYTESIZE].Value;
                     if (Util.IsDiff(sPath,sProductName,sProductVersion,sFileByteSize))
                     {
                         MessageBox.Show(Resources.Err_Installer_Not_Found, "LK-114_InstallTool"
@@ -161,7 +161,7 @@ namespace installerform
                 if (dataGridDriverList.Rows[i].Cells[COL_SELECT].Value != null &&
                     (bool)dataGridDriverList.Rows[i].Cells[COL_SELECT].Value == true)
                 {
-                    string sPath = m_targetDir + dataGridDriverList.Rows[i].Cells[(int)COL_FILEPATH].Value;
+                    string sPath = m_targetDir + dataGridDriverList.Rows[i].Cells[COL_FILEPATH].Value;
                     try
                     {
                         // The panel is disabled for each launch and re-enabled even if
