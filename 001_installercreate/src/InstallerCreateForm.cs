@@ -143,16 +143,16 @@ namespace installercreate
                 Cursor.Current = Cursors.WaitCursor;
 
                 //invokeEXE作成
-                CompilerResults results1 = CreateInvokeExe(userId, domain, password);
+                CompilerResults invokeResults = CreateInvokeExe(userId, domain, password);
                 //authEXE作成
-                CompilerResults results2 = CreateAuthExe();
+                CompilerResults authResults = CreateAuthExe();
 
                 installPath = GetInstallerDir();
                 //driverListDLL作成
-                CompilerResults results3 = CreateDriverListDll(installPath);
+                CompilerResults driverListResults = CreateDriverListDll(installPath);
 
 
-                if (!results1.Errors.HasErrors && !results2.Errors.HasErrors && !results3.Errors.HasErrors)
+                if (!invokeResults.Errors.HasErrors && !authResults.Errors.HasErrors && !driverListResults.Errors.HasErrors)
                 {
                     //成功時
                     MakeInstallerDir(installPath);
@@ -164,15 +164,15 @@ namespace installercreate
                     //失敗時
                     StringBuilder message = new StringBuilder();
                     message.Append(installercreate.Properties.Resources.Message_Installer_Not_Complete);
-                    foreach (CompilerError err in results1.Errors)
+                    foreach (CompilerError err in invokeResults.Errors)
                     {
                         message.Append("installCompileResult:" + err.ErrorNumber + ":" + err.ErrorText + "\r\n");
                     }
-                    foreach (CompilerError err in results2.Errors)
+                    foreach (CompilerError err in authResults.Errors)
                     {
                         message.Append("authCompileResult:" + err.ErrorNumber + ":" + err.ErrorText + "\r\n");
                     }
-                    foreach (CompilerError err in results3.Errors)
+                    foreach (CompilerError err in driverListResults.Errors)
                     {
                         message.Append("driverListCompileResult" + err.ErrorNumber + ":" + err.ErrorText + "\r\n");
                     }
@@ -412,17 +412,17 @@ namespace installercreate
             }
 
             //ポート設定　必須項目
-            bool error1 = true;
-            bool error2 = true;
-            bool error3 = true;
-            bool error4 = true;
-            bool error5 = true;
-            bool error6 = true;
+            bool hasPrimaryIP = true;
+            bool hasPrimaryPortNo = true;
+            bool isPrimaryPortNoCorrect = true;
+            bool hasSecondaryPortNo = true;
+            bool isSecondaryPortNoCorrect = true;
+            bool isPrimarySecondaryDifferent = true;
 
             //自動テストで且つポート設定が無い場合。
             if ((this.radioAuto.Checked) && ( this.checkServerSetting.Checked == false))
             {
-                error1 = false;
+                hasPrimaryIP = false;
             }
 
 
@@ -431,12 +431,12 @@ namespace installercreate
                 //プライマリーIP 又は コンピュータ
                 if (this.textPrimaryIP.Text == string.Empty )
                 {
-                    error1 = false;
+                    hasPrimaryIP = false;
                 }
                 //プライマリーポート
                 else if (this.textPrimaryPortNo.Text == string.Empty)
                 {
-                    error2 = false;
+                    hasPrimaryPortNo = false;
                 }
 
                 if (this.textPrimaryPortNo.Text != string.Empty)
@@ -444,13 +444,13 @@ namespace installercreate
                     int wkPort1;
                     if (int.TryParse(this.textPrimaryPortNo.Text, out wkPort1) == false)
                     {
-                        error3 = false;
+                        isPrimaryPortNoCorrect = false;
                     }
                     else
                     {
                         if ((wkPort1 < 1) || (65535 < wkPort1))
                         {
-                            error3 = false;
+                            isPrimaryPortNoCorrect = false;
                         }
                     }
                 }
@@ -461,20 +461,20 @@ namespace installercreate
                     //セカンダリーポート
                     if (this.textSecondaryPortNo.Text == string.Empty)
                     {
-                        error4 = false;
+                        hasSecondaryPortNo = false;
                     }
                     else
                     {
                         int wkPort2;
                         if (int.TryParse(this.textSecondaryPortNo.Text, out wkPort2) == false)
                         {
-                            error5 = false;
+                            isSecondaryPortNoCorrect = false;
                         }
                         else
                         {
                             if ((wkPort2 < 1) || (65535 < wkPort2))
                             {
-                                error5 = false;
+                                isSecondaryPortNoCorrect = false;
                             }
                         }
                     }
@@ -483,31 +483,31 @@ namespace installercreate
                     && (this.textPrimaryPortNo.Text != string.Empty) && (this.textSecondaryPortNo.Text != string.Empty)
                     && (this.textPrimaryIP.Text == this.textSecondaryIP.Text) && (this.textPrimaryPortNo.Text == this.textSecondaryPortNo.Text))
                 {
-                    error6 = false;
+                    isPrimarySecondaryDifferent = false;
                 }
             }
 
-            if (error1 == false)
+            if (hasPrimaryIP == false)
             {
                 AppendErrorMessage(sbErrorMessage, installercreate.Properties.Resources.Err_Message_PrimaryIP_Required, this.textPrimaryIP);
             }
-            if (error2 == false)
+            if (hasPrimaryPortNo == false)
             {
                 AppendErrorMessage(sbErrorMessage, installercreate.Properties.Resources.Err_Message_PrimaryPortNo_Required, this.textPrimaryPortNo);
             }
-            if (error3 == false)
+            if (isPrimaryPortNoCorrect == false)
             {
                 AppendErrorMessage(sbErrorMessage, installercreate.Properties.Resources.Err_Message_PrimaryCorrectPortNo_Required, this.textPrimaryPortNo);
             }
-            if (error4 == false)
+            if (hasSecondaryPortNo == false)
             {
                 AppendErrorMessage(sbErrorMessage, installercreate.Properties.Resources.Err_Message_SecondaryPortNo_Required, this.textSecondaryPortNo);
             }
-            if (error5 == false)
+            if (isSecondaryPortNoCorrect == false)
             {
                 AppendErrorMessage(sbErrorMessage, installercreate.Properties.Resources.Err_Message_SecondaryCorrectPortNo_Required, this.textSecondaryPortNo);
             }
-            if (error6 == false)
+            if (isPrimarySecondaryDifferent == false)
             {
                 AppendErrorMessage(sbErrorMessage, installercreate.Properties.Resources.Err_Message_DifferentPrimarySecondary_Required, this.textPrimaryIP);
             }
@@ -1118,12 +1118,12 @@ namespace installercreate
             mnuSeparator.fType = MFT_SEPARATOR;
             InsertMenuItem(hSysMenu, 7, true, ref mnuSeparator);
 
-            MENUITEMINFO mnuInsert1 = new MENUITEMINFO();
-            mnuInsert1.cbSize = (uint)Marshal.SizeOf(mnuInsert1);
-            mnuInsert1.fMask = MIIM_STRING | MIIM_ID;
-            mnuInsert1.wID = MENU_VIEW;
-            mnuInsert1.dwTypeData = installercreate.Properties.Resources.SystemMenu_Version;
-            InsertMenuItem(hSysMenu, 8, true, ref mnuInsert1);
+            MENUITEMINFO mnuVersion = new MENUITEMINFO();
+            mnuVersion.cbSize = (uint)Marshal.SizeOf(mnuVersion);
+            mnuVersion.fMask = MIIM_STRING | MIIM_ID;
+            mnuVersion.wID = MENU_VIEW;
+            mnuVersion.dwTypeData = installercreate.Properties.Resources.SystemMenu_Version;
+            InsertMenuItem(hSysMenu, 8, true, ref mnuVersion);
         }
 
         protected override void WndProc(ref Message m)

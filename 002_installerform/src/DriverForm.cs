@@ -134,8 +134,8 @@ namespace installerform
                     string sProductName = (string)dataGridDriverList.Rows[i].Cells[COL_PRODUCTNAME].Value;
                     string sProductVersion = (string)dataGridDriverList.Rows[i].Cells[COL_PRODUCTVERSION].Value;
                     // Unboxing needs a long, which Init stores from the long[] list.
-                    long sFileByteSize = (long)dataGridDriverList.Rows[i].Cells[COL_FILEBYTESIZE].Value;
-                    if (Util.IsDiff(sPath,sProductName,sProductVersion,sFileByteSize))
+                    long nFileByteSize = (long)dataGridDriverList.Rows[i].Cells[COL_FILEBYTESIZE].Value;
+                    if (Util.IsDiff(sPath,sProductName,sProductVersion,nFileByteSize))
                     {
                         MessageBox.Show(Resources.Err_Installer_Not_Found, "LK-114_InstallTool"
                             , MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);

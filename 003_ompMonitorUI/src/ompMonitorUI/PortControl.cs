@@ -94,13 +94,13 @@ namespace ompMonitorUI {
 										new System.Security.Principal.SecurityIdentifier(
 											System.Security.Principal.WellKnownSidType.WorldSid, null);
 				//SecurityIdentifierからNTAccountに変換する
-				System.Security.Principal.NTAccount sid = securityIdentifier.Translate(typeof(System.Security.Principal.NTAccount))
+				System.Security.Principal.NTAccount account = securityIdentifier.Translate(typeof(System.Security.Principal.NTAccount))
 															as System.Security.Principal.NTAccount;
 				//Mutexを作成する
 				System.Security.AccessControl.MutexSecurity mutexSecurity = new System.Security.AccessControl.MutexSecurity();
 				//すべてのアクセスを許可するルールを作成する
 				System.Security.AccessControl.MutexAccessRule rule = new System.Security.AccessControl.MutexAccessRule(
-										sid.ToString(),System.Security.AccessControl.MutexRights.FullControl,
+										account.ToString(),System.Security.AccessControl.MutexRights.FullControl,
 										System.Security.AccessControl.AccessControlType.Allow);
 				//Mutexにアクセスルールを追加する
 				mutexSecurity.AddAccessRule(rule);
@@ -358,7 +358,7 @@ namespace ompMonitorUI {
         public void OnRecvMonitor( object sender, RecvEventArgs args ) {
             long nBlockDataSize = 0;                 //取得データサイズ
             byte[] boTmpBuff = null;                 //伝文受信一時バッファ
-            bool nSendError = false;                 //通信エラーフラグ
+            bool bSendError = false;                 //通信エラーフラグ
 
             try {
                 //配列の作成
@@ -438,7 +438,7 @@ namespace ompMonitorUI {
                     //WebServer送信
                     bSendResult = m_NetworkAccess.SendJobData(m_sSessionID, m_nTransCount, (int)nNowDataSize, ref m_aJobData);
                     if (!bSendResult) {
-                        nSendError = true;
+                        bSendError = true;
 
                         UtilErr.SetLastError(506);
                         Sp1LogManage.WriteLog("Service:", UtilErr.GetLastError().ToString(), "State1");
@@ -473,7 +473,7 @@ namespace ompMonitorUI {
                     //WebServer送信
                     bSendResult = m_NetworkAccess.SendJobData(m_sSessionID, m_nTransCount, (int)nNowDataSize, ref m_aJobData);
                     if (!bSendResult) {
-                        nSendError = true;
+                        bSendError = true;
 
                         UtilErr.SetLastError(506);
                         Sp1LogManage.WriteLog("Service:", UtilErr.GetLastError().ToString(), "State2");
@@ -503,14 +503,14 @@ namespace ompMonitorUI {
                 //--------------------------
                 //ジョブデータ、先にすると最後の転送データのみになってしまう
                 //--------------------------
-                if (bRemainData && !nSendError) {
+                if (bRemainData && !bSendError) {
                     nNowDataSize =0;
                     nState = CheckBreakKey(ref m_aJobData, m_nJobDataReadSize, ref nNowDataSize, ref m_nSeachPosition);
                     if ((nState == ompBreakState.DataEnd) && (nNowDataSize > 0)) {
                         bSendResult = m_NetworkAccess.SendJobData(m_sSessionID,
                                                             m_nTransCount, (int)nNowDataSize, ref m_aJobData);
                         if (!bSendResult) {
-                            nSendError = true;
+                            bSendError = true;
 
                             UtilErr.SetLastError(506);
                             Sp1LogManage.WriteLog("Service:", UtilErr.GetLastError().ToString(), "State3");
@@ -526,13 +526,13 @@ namespace ompMonitorUI {
                             m_nJobDataReadSize -= nNowDataSize;
                         }
                     }
-                } // bRemainData && !nSendError
+                } // bRemainData && !bSendError
 
 
                 //--------------------------
                 //終了なので最終通知
                 //--------------------------
-                if (!nSendError && (nState == ompBreakState.DataEnd) && m_bProcessExecute) {
+                if (!bSendError && (nState == ompBreakState.DataEnd) && m_bProcessExecute) {
                     ompEndType nEndType = ompEndType.NON_JUDG;		//[0:end 1:cancel]
                     int nPageCount = -1;
                     string sDocName = string.Empty;
@@ -559,7 +559,7 @@ namespace ompMonitorUI {
                         //正常完了通知済みフラグ
                         m_bSendCompleted = true;
                         if (!bResult) {
-                            nSendError = true;
+                            bSendError = true;
                         }
                     }
                 }
@@ -567,7 +567,7 @@ namespace ompMonitorUI {
                 //--------------------------
                 //エラー時は処理終了とログ出力
                 //--------------------------
-                if (nSendError) {
+                if (bSendError) {
                     m_bProcessExecute = false;
 
                     UtilErr.SetLastError(301);

@@ -364,11 +364,11 @@ namespace ompMonitorUI
                 string strWork = System.Windows.Forms.Application.ExecutablePath;
 
                 int mark = 0;
-                int num = strWork.IndexOf(Path.DirectorySeparatorChar, 0);
-                while (num > -1)
+                int pos = strWork.IndexOf(Path.DirectorySeparatorChar, 0);
+                while (pos > -1)
                 {
-                    mark = num;
-                    num = strWork.IndexOf(Path.DirectorySeparatorChar, num + 1);
+                    mark = pos;
+                    pos = strWork.IndexOf(Path.DirectorySeparatorChar, pos + 1);
                 }
                 if (mark > 0)
                 {

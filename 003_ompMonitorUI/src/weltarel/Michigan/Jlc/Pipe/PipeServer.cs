@@ -603,8 +603,8 @@ namespace weltarel.Michigan.Jlc.Pipe
 						// Disconnect and wait for another client connection
 						if( DisconnectNamedPipe(this.handle) == false )
 						{
-							int ni = Marshal.GetLastWin32Error();
-							LogEvent(ThreadLogEventArgs.Fatal(ErrorCode.Server_44_FailedDisconnectedNamedPipe, string.Format("Disconnect namaed pipe failed [WIN32:{0}], exit.", ni), null));
+							int nError = Marshal.GetLastWin32Error();
+							LogEvent(ThreadLogEventArgs.Fatal(ErrorCode.Server_44_FailedDisconnectedNamedPipe, string.Format("Disconnect namaed pipe failed [WIN32:{0}], exit.", nError), null));
 						}
 						LogEvent(ThreadLogEventArgs.Debug("Now, DisconnectNamedPipe(End)."));
   
