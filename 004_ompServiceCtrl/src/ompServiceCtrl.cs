@@ -354,7 +354,7 @@ namespace ompServiceCtrl
                 spoolResult.messageType = MESSAGE_TYPE_WARNING;
 
                 PostprocessingByResult(spoolResult);
-                return spoolResult.result; ;
+                return spoolResult.result;
             }
         }
 
@@ -389,7 +389,7 @@ namespace ompServiceCtrl
                 spoolResult.result = true.ToString();
 
                 PostprocessingByResult(spoolResult);
-                return spoolResult.result; ;
+                return spoolResult.result;
             }
             catch (Exception e)
             {

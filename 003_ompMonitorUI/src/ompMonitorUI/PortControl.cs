@@ -436,7 +436,7 @@ namespace ompMonitorUI {
                 //バッファまたはファイルの終端（破棄データは終端の直前のデータと判定する）
                 if (((nState == ompBreakState.DataHalfway) || (nState == ompBreakState.DataEnd)) && (nNowDataSize > 0)) {
                     //WebServer送信
-                    bSendResult = m_NetworkAccess.SendJobData(m_sSessionID, m_nTransCount, (int)nNowDataSize, ref m_aJobData);
+                    bSendResult = m_NetworkAccess.SendJobData(m_sSessionID, m_nTransCount, nNowDataSize, ref m_aJobData);
                     if (!bSendResult) {
                         bSendError = true;
 
@@ -471,7 +471,7 @@ namespace ompMonitorUI {
                 //サイズを超えたまたは次送信分があった時、送信
                 else if ((m_nJobDataReadSize == MAX_JOBDATA_SIZE) || (nStreamPos > 0)) {
                     //WebServer送信
-                    bSendResult = m_NetworkAccess.SendJobData(m_sSessionID, m_nTransCount, (int)nNowDataSize, ref m_aJobData);
+                    bSendResult = m_NetworkAccess.SendJobData(m_sSessionID, m_nTransCount, nNowDataSize, ref m_aJobData);
                     if (!bSendResult) {
                         bSendError = true;
 
@@ -508,7 +508,7 @@ namespace ompMonitorUI {
                     nState = CheckBreakKey(ref m_aJobData, m_nJobDataReadSize, ref nNowDataSize, ref m_nSeachPosition);
                     if ((nState == ompBreakState.DataEnd) && (nNowDataSize > 0)) {
                         bSendResult = m_NetworkAccess.SendJobData(m_sSessionID,
-                                                            m_nTransCount, (int)nNowDataSize, ref m_aJobData);
+                                                            m_nTransCount, nNowDataSize, ref m_aJobData);
                         if (!bSendResult) {
                             bSendError = true;
 

@@ -174,7 +174,6 @@ namespace ompMonitorUI
         {
             string sCurTimeStr;
             DateTime dtCurrent;
-            string sRetStr;
 
             try
             {
@@ -192,15 +191,13 @@ namespace ompMonitorUI
                     dtCurrent.Minute,
                     dtCurrent.Second,
                     dtCurrent.Millisecond);
-
-                sRetStr = sCurTimeStr;
             }
             catch (Exception e)
             {
                 throw e;
             }
 
-            return sRetStr;
+            return sCurTimeStr;
         }
 
     }

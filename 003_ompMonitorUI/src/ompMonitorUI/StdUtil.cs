@@ -466,7 +466,6 @@ namespace ompMonitorUI
         {
             try
             {
-                string strWork = string.Empty;
                 if ( objXmlNode == null ) return false;
 
                 foreach ( XmlNode objXmlnInfo in objXmlNode.ChildNodes )
@@ -559,7 +558,6 @@ namespace ompMonitorUI
         {
             try
             {
-                string strWork = string.Empty;
                 if (objXmlNode == null) return false;
 
                 foreach (XmlNode objXmlnInfo in objXmlNode.ChildNodes)

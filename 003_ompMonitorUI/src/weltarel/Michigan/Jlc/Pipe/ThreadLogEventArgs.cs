@@ -32,7 +32,7 @@ namespace weltarel.Michigan.Jlc.Pipe
             // The field initialisers already set these values; repeating them keeps this
             // constructor the one place that defines a cleared record.
             this.LogType = LogType.Unknown;
-            this.ErrCode = 0;
+            this.ErrCode = ErrorCode.Success;
             this.Message = string.Empty;
             this.Exception = null;
         }
@@ -90,8 +90,7 @@ namespace weltarel.Michigan.Jlc.Pipe
         {
             // Fatal, Error and Warn keep the caller's message and exception as given; neither is
             // checked for null here.
-            ThreadLogEventArgs e = new ThreadLogEventArgs(LogType.Fatal, nCode, sMessage, ex);
-            return e;
+            return new ThreadLogEventArgs(LogType.Fatal, nCode, sMessage, ex);
         }
         /// <summary>
         /// 致命的エラー情報を設定したログ情報のパラメータを取得する。
@@ -102,8 +101,7 @@ namespace weltarel.Michigan.Jlc.Pipe
         {
             // Unlike the message overload, the text is taken from ex.Message, and a null exception
             // gives an empty message rather than a throw.
-            ThreadLogEventArgs e = new ThreadLogEventArgs(LogType.Fatal, nCode, ex);
-            return e;
+            return new ThreadLogEventArgs(LogType.Fatal, nCode, ex);
         }
         /// <summary>
         /// エラー情報を設定したログ情報のパラメータを取得する。
@@ -113,8 +111,7 @@ namespace weltarel.Michigan.Jlc.Pipe
         /// <param name="ex">例外</param>
         public static ThreadLogEventArgs Error(int nCode, string sMessage, Exception ex)
         {
-            ThreadLogEventArgs e = new ThreadLogEventArgs(LogType.Error, nCode, sMessage, ex);
-            return e;
+            return new ThreadLogEventArgs(LogType.Error, nCode, sMessage, ex);
         }
         /// <summary>
         /// エラー情報を設定したログ情報のパラメータを取得する。
@@ -123,8 +120,7 @@ namespace weltarel.Michigan.Jlc.Pipe
         /// <param name="ex">例外</param>
         public static ThreadLogEventArgs Error(int nCode, Exception ex)
         {
-            ThreadLogEventArgs e = new ThreadLogEventArgs(LogType.Error, nCode, ex);
-            return e;
+            return new ThreadLogEventArgs(LogType.Error, nCode, ex);
         }
         /// <summary>
         /// Waring情報を設定したログ情報のパラメータを取得する。
@@ -134,8 +130,7 @@ namespace weltarel.Michigan.Jlc.Pipe
         /// <param name="ex">例外</param>
         public static ThreadLogEventArgs Warn(int nCode, string sMessage, Exception ex)
         {
-            ThreadLogEventArgs e = new ThreadLogEventArgs(LogType.Warn, nCode, sMessage, ex);
-            return e;
+            return new ThreadLogEventArgs(LogType.Warn, nCode, sMessage, ex);
         }
         /// <summary>
         /// Warning情報を設定したログ情報のパラメータを取得する。
@@ -144,8 +139,7 @@ namespace weltarel.Michigan.Jlc.Pipe
         /// <param name="ex">例外</param>
         public static ThreadLogEventArgs Warn(int nCode, Exception ex)
         {
-            ThreadLogEventArgs e = new ThreadLogEventArgs(LogType.Warn, nCode, ex);
-            return e;
+            return new ThreadLogEventArgs(LogType.Warn, nCode, ex);
         }
         /// <summary>
         /// Info情報を設定したログ情報のパラメータを取得する。
@@ -154,8 +148,7 @@ namespace weltarel.Michigan.Jlc.Pipe
         public static ThreadLogEventArgs Info(string sMessage)
         {
             // Info and Debug always carry error code 0 and no exception.
-            ThreadLogEventArgs e = new ThreadLogEventArgs(LogType.Info, 0, sMessage);
-            return e;
+            return new ThreadLogEventArgs(LogType.Info, ErrorCode.Success, sMessage);
         }
         /// <summary>
         /// Debug情報を設定したログ情報のパラメータを取得する。
@@ -163,8 +156,7 @@ namespace weltarel.Michigan.Jlc.Pipe
         /// <param name="sMessage">ログメッセージ</param>
         public static ThreadLogEventArgs Debug(string sMessage)
         {
-            ThreadLogEventArgs e = new ThreadLogEventArgs(LogType.Debug, 0, sMessage);
-            return e;
+            return new ThreadLogEventArgs(LogType.Debug, ErrorCode.Success, sMessage);
         }
     }
 }
